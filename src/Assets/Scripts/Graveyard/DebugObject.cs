@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DebugObject : MonoBehaviour 
+{
+	private void Awake() 
+	{
+		DestroyImmediate(gameObject);
+	}
+}
