@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Filament.Console;
@@ -17,6 +18,13 @@ public static class Program
 
 	#endregion
 
+	#region Fields
+
+	// Root objects built inactive, activated once all hold their values.
+	private static readonly List<GameObject> _roots = new List<GameObject>();
+
+	#endregion
+
 	#region Entry
 
 	public static void Main(string[] args)
@@ -32,6 +40,7 @@ public static class Program
 			HandleInput(line);
 			Engine.Run(1f);
 		}
+		PlayerPrefs.Save();
 	}
 
 	#endregion
@@ -84,8 +93,6 @@ public static class Program
 		}
 		_roots.Clear();
 	}
-
-	private static readonly System.Collections.Generic.List<GameObject> _roots = new System.Collections.Generic.List<GameObject>();
 
 	private static T Add<T>() where T : Component
 	{

@@ -3,14 +3,26 @@ using UnityEngine.UI;
 using System.IO;
 
 /// <summary>
-/// Manages providing SD/HD versions of textures.
+/// Decides the device type and manages providing SD/HD versions of textures.
 /// </summary>
-public class TextureManager : MonoBehaviour
+public class Optimizer : MonoBehaviour
 {
+	#region Types
+
+	// How capable the device is, from the least to the most.
+	public enum DeviceType
+	{
+		Low,
+		Medium,
+		High
+	}
+
+	#endregion
+
 	#region Singleton Logic
 
 	// Singleton instance.
-	public static TextureManager instance { get; private set; }
+	public static Optimizer instance { get; private set; }
 
 	#endregion
 
@@ -18,6 +30,9 @@ public class TextureManager : MonoBehaviour
 
 	// Returns true if HD textures are used.
 	public bool isHD { get; private set; }
+
+	// The device type, decided by Optimize().
+	public DeviceType deviceType { get; private set; }
 
 	#endregion
 
@@ -27,18 +42,23 @@ public class TextureManager : MonoBehaviour
 	// that from the string. The '/' at the end of the path is optional.
 	[SerializeField]
 	[Tooltip("Path to top-level SD folder.")]
-	private string _sdPath;
+	private string _sdPath = "SD/";
 
 	// The path to all HD  textures. DO NOT add 'Assets/Resources' to the path. This component will remove
 	// that from the string. The '/' at the end of the path is optional.
 	[Tooltip("Path to top-level HD older.")]
 	[SerializeField]
-	private string _hdPath;
+	private string _hdPath = "HD/";
 
 	// The minimum amount of memory the device is required to have to use HD textures.
 	[SerializeField]
 	[Tooltip("The minimum amount of memory the device is required to have to use HD textures.")]
 	private int _hdMemorySize = 768;
+
+	// The amount of memory at or under which the device is a low-end device.
+	[SerializeField]
+	[Tooltip("The amount of memory at or under which the device is a low-end device.")]
+	private int _lowMemorySize = 512;
 
 	#endregion
 
@@ -100,6 +120,25 @@ public class TextureManager : MonoBehaviour
 	#endregion
 
 	#region Public functions
+
+	// Decides the device type: high-end when HD textures are used, else low-end or medium by memory.
+	public void Optimize()
+	{
+		if(isHD)
+		{
+			deviceType = DeviceType.High;
+		}
+		else if(SystemInfo.systemMemorySize <= _lowMemorySize)
+		{
+			deviceType = DeviceType.Low;
+		}
+		else
+		{
+			deviceType = DeviceType.Medium;
+		}
+
+		Debug.Log("[Optimizer] Device type: " + deviceType);
+	}
 
 	// Replaces the Image component of the given game object with an HD sprite
 	// with the given path.

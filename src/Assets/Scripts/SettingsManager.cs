@@ -27,7 +27,7 @@ public class SettingsManager : MonoBehaviour
 	// The settings for the current difficulty.
 	public Settings settings
 	{
-		get { return Game.instance.session.difficulty == Difficulty.Normal ? _normal : _hard; }
+		get { return Game.instance.session.difficulty == GameDifficultyType.Normal ? _normal : _hard; }
 	}
 
 	#endregion

@@ -466,11 +466,11 @@ public class ConsoleCommands : MonoBehaviour
 			return "Invalid avatar number! Use 1 through 6.";
 		}
 
-		Game.instance.session.gender = (avatar < 6) ? GenderType.Male : GenderType.Female;
+		Game.instance.session.gender = (avatar < 6) ? GenderType.Female : GenderType.Male;
 		Game.instance.session.avatar = (AvatarType)avatar;
 		Game.instance.RandomizeSpeakerAndVp();
 		
-		GameplayView.PlayerHead player = ViewManager.instance.GetView<GameplayView>().player;
+		PlayerControl player = ViewManager.instance.GetView<GameplayView>().player;
         // Dumb hack to force avatar update
 		player.gameObject.SetActive(false);
 		player.gameObject.SetActive(true); 

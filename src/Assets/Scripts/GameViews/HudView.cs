@@ -137,11 +137,11 @@ public class HudView : BaseView
         // Clock
         if (timer.active)
         {
-            clock.Open(immediate: true);
+            clock.Open(useSound: true);
         }
         else
         {
-            clock.Close(immediate: true);
+            clock.Close(useSound: true);
         }
 
         // WhiteHouse
@@ -345,12 +345,12 @@ public class HudView : BaseView
     #region Timer
     void HandleTurnPause(Utils.Timer timer)
     {
-        _clock.Close(immediate: enableClock);
+        _clock.Close(useSound: enableClock);
     }
 
     void HandleTurnResume(Utils.Timer timer)
     {
-        _clock.Open(immediate: enableClock);
+        _clock.Open(useSound: enableClock);
     }
     #endregion
 

@@ -141,7 +141,7 @@ public class IntermissionView : BaseView
               break;
             case Type.Turn3:
 
-              if (session.warState == GameSession.WarState.PlayerWinningWar)
+              if (session.warState == WarState.War)
               {
                 float endWarPct = (float) session.endWarProgress / (float)warSettings.endWarThreshold;
                 if (endWarPct >= settings.year3WarGood)

@@ -596,7 +596,7 @@ public class GameSession
     _events.Clear();
   }
 
-  public void SetCurrentTask(string taskId, TaskLocation? fromLocation)
+  public void SetCurrentTask(string taskId, TaskLocation? fromLocation = null)
   {
     if (taskId == null)
     {
@@ -674,7 +674,7 @@ public class GameSession
     }
   }
 
-  public void AddPlayerTask(string taskId, int index, TaskLocation? fromLocation)
+  public void AddPlayerTask(string taskId, int index = -1, TaskLocation? fromLocation = null)
   {
     if (index == -1)
       index = _playerTasks.Count;
@@ -683,7 +683,7 @@ public class GameSession
       onPlayerAddedTask(taskId, index, fromLocation);
   }
 
-  public void RemovePlayerTaskAt(int index, TaskLocation? fromLocation)
+  public void RemovePlayerTaskAt(int index, TaskLocation? fromLocation = null)
   {
     var taskId = _playerTasks[index];
     _playerTasks.RemoveAt(index);
@@ -691,7 +691,7 @@ public class GameSession
       onPlayerRemovedTask(taskId, index, fromLocation);
   }
 
-  public int RemovePlayerTask(string taskId, TaskLocation? fromLocation)
+  public int RemovePlayerTask(string taskId, TaskLocation? fromLocation = null)
   {
     int index = _playerTasks.IndexOf(taskId);
     _playerTasks.Remove(taskId);
@@ -700,7 +700,7 @@ public class GameSession
     return index;
   }
 
-  public string DequeuePlayerTask(TaskLocation? location)
+  public string DequeuePlayerTask(TaskLocation? location = null)
   {
     if (_playerTasks.Count == 0)
       return null;
@@ -768,7 +768,7 @@ public class GameSession
       if (task.type == TaskType.Diplomacy)
       {
         var diplomacy = task as DiplomacyTaskContent;
-        if (diplomacy.warState == WarState.Peace)
+        if (diplomacy.warState == WarState.War)
         {
           int rand = UnityEngine.Random.Range(0, diplomacies.Count);
           _mailboxQueue[i] = diplomacies[rand].id;

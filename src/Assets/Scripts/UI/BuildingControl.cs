@@ -150,7 +150,7 @@ public class BuildingControl : MonoBehaviour
     {
         if (_department == DepartmentType.WhiteHouse && Game.instance.session.GetAvailableSlots("BillKids01") <= 0)
         {
-            ViewManager.instance.GetView<AideView>().Show(new AideView.TextMessage("Aide_QueueFull"));
+            ViewManager.instance.GetView<AideView>().Show(new AideView.TextMessage(new string[] { "Aide_QueueFull" }));
             return;
         }
         
@@ -245,7 +245,7 @@ public class BuildingControl : MonoBehaviour
         {
             Settings.Turn curSettings = SettingsManager.instance.settings.turns[Game.instance.session.currentTurn];
             
-            if (curSettings.congressType == Settings.Turn.CongressType.Agenda)
+            if (curSettings.congressType == Settings.Turn.CongressType.Inaguration)
             {
                 AgendaSelectionView view = ViewManager.instance.GetView<AgendaSelectionView>();
                 view.onHide += HandleOnAgendaSelectionComplete;

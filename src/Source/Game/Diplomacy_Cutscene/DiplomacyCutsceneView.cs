@@ -186,7 +186,7 @@ public class DiplomacyCutsceneView : BaseView {
             false
         );
 
-        if (_task.warState == WarState.Active) {
+        if (_task.warState == WarState.War) {
             session.endWarProgress += SettingsManager.instance.settings.warSettings.diplomacyCompletedPresident;
         }
     }

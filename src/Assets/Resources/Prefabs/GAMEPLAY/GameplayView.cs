@@ -105,7 +105,7 @@ public class GameplayView : BaseView
 		var session = Game.instance.session;
 		session.onMailboxQueueChanged += HandleOnMailboxTasksChanged;
 
-		Game.instance.PlayMusic((session.warState == WarState.Peace) ? Game.MusicType.GameplayPeace : Game.MusicType.GameplayWar);
+		Game.instance.PlayMusic((session.warState == WarState.Peace) ? Game.MusicType.GamePeaceTime : Game.MusicType.GameWarTime);
 
 		_lastMailCount = session.mailboxQueue.Count;
 		HandleOnMailboxTasksChanged(session.mailboxQueue);

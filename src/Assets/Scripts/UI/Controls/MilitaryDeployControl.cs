@@ -1,4 +1,3 @@
-using Rewired;
 using System;
 using UnityEngine;
 using UnityEngine.Events;

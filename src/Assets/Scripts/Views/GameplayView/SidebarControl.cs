@@ -261,7 +261,7 @@ public class SidebarControl : MonoBehaviour {
     }
 
     private void SetApprovalRating(float value, bool setText) {
-        float newVal = value / SettingsManager.instance.settings.generalSettings.maxAgendaSupport;
+        float newVal = value / SettingsManager.instance.settings.generalSettings.maxApprovalRating;
         _approval.slider.value = newVal;
         if (setText) {
             _approval.text.text = Mathf.CeilToInt(newVal * 100) + "%";

@@ -1,9 +1,7 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Filament;
 using Filament.Audio;
-using SimpleDebug;
 using Utils;
 
 public class LoginView : BaseView {

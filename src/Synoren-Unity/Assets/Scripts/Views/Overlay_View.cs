@@ -34,7 +34,7 @@ public class OverlayView : BaseView {
         isSwapping = false;
     }
 
-    public void TaskTransition (string taskId, TaskLocation fromLocation, TaskLocation toLocation, Action onSwap = null, Action onComplete = null) {
+    public void TaskTransition (string taskId, TaskLocation fromLocation, TaskLocation toLocation, Action onMilestone = null, Action onComplete = null) {
         if (isSwapping) {
             Debug.LogError( "Already swapping tasks!" );
             return;
@@ -43,7 +43,7 @@ public class OverlayView : BaseView {
         gameObject.SetActive( true );
 
         isSwapping = true;
-        _onSwap = onSwap;
+        _onSwap = onMilestone;
         _onComplete = onComplete;
 
         // Task 1
@@ -92,7 +92,7 @@ public class OverlayView : BaseView {
         }
     }
 
-    public void TaskSwap (string taskId1, TaskLocation location1, string taskId2, TaskLocation location2, Action onSwap = null, Action onComplete = null) {
+    public void TaskSwap (string taskId1, TaskLocation location1, string taskId2, TaskLocation location2, Action onMilestone = null, Action onComplete = null) {
         if (isSwapping) {
             Debug.LogError( "Already swapping tasks!" );
             return;
@@ -101,7 +101,7 @@ public class OverlayView : BaseView {
         gameObject.SetActive( true );
 
         isSwapping = true;
-        _onSwap = onSwap;
+        _onSwap = onMilestone;
         _onComplete = onComplete;
 
         // Task 1

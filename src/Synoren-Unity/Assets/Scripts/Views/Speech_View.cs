@@ -146,7 +146,7 @@ public class SpeechView : BaseView {
         _animator.SetBool("PanelOn", true);
         _animator.SetBool("ChoicesOn", true);
 
-        SpeechContent.Type type = _speechCount > SettingsManager.instance.settings.generalSettings.numCongressOptions/2 ? SpeechContent.Type.Password : SpeechContent.Type.Propaganda;
+        SpeechContent.Type type = _speechCount > SettingsManager.instance.settings.generalSettings.numCongressOptions/2 ? SpeechContent.Type.Problem : SpeechContent.Type.Solution;
 
         _speechOptions.Clear();
 

@@ -38,7 +38,7 @@ public class Game : MonoBehaviour
 			foreach(string taskId in session.playerTasks)
 			{
 				DiplomacyTaskContent content = ContentManager.instance.GetTask(taskId) as DiplomacyTaskContent;
-				if(content.type == TaskType.Diplomacy && content.endWar)
+				if(content != null && content.endWar)
 				{
 					return true;
 				}
@@ -1143,7 +1143,7 @@ public class Game : MonoBehaviour
 				for(int i = bills.Count - 1; i > -1; i--)
 				{
 					BillTaskState state = session.GetTask(bills[i].id) as BillTaskState;
-					if(state.state != BaseTaskState.State.Ready)
+					if(state.state != BaseTaskState.State.Available)
 					{
 						bills.RemoveAt(i);
 					}

@@ -363,7 +363,7 @@ public class DelegationView : BaseView
 		{
 			_task = session.GetTask(session.currentTaskId);
 
-			if(_task.type == TaskType.Law)
+			if(_task.type == TaskType.Bill)
 			{
 				if(entry)
 				{
@@ -550,7 +550,7 @@ public class DelegationView : BaseView
 		{
 			_task = session.GetTask(session.currentTaskId);
 
-			if(_task.type == TaskType.Law)
+			if(_task.type == TaskType.Bill)
 			{
 				if(entry)
 				{
@@ -862,7 +862,7 @@ public class DelegationView : BaseView
 			string subheader = Game.instance.ParseString(content.successPaper.subheader).Replace("[dignitaryName]", content.dignitaryName);
 			ShowNewspaper(headline, subheader, NewspaperImage.HandShake, true);
 
-			if(content.warState == WarState.OpenWar)
+			if(content.warState == WarState.War)
 			{
 				session.endWarProgress += SettingsManager.instance.settings.warSettings.diplomacyCompletedState;
 			}
@@ -879,7 +879,7 @@ public class DelegationView : BaseView
 			string subheader = Game.instance.ParseString(content.failPaper.subheader);
 			ShowNewspaper(headline, subheader, NewspaperImage.Shrug, false);
 
-			if(content.warState == WarState.OpenWar)
+			if(content.warState == WarState.War)
 			{
 				session.endWarProgress += SettingsManager.instance.settings.warSettings.diplomacyFailed;
 			}

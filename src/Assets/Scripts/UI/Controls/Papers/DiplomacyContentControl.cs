@@ -39,7 +39,7 @@ public class DiplomacyContentControl : MonoBehaviour
         var content2 = content;
         var sett = SettingsManager.instance.settings.tasks;
 
-        if (content2.warState == DiplomacyTaskContent.State.War)
+        if (content2.warState == WarState.War)
         {
             _header.text = sett.war.headerText;
 

@@ -11,7 +11,7 @@ public class AgendaToggleControl : MonoBehaviour
 	[SerializeField]
 	private PointerListeners _pointerListeners;
 	
-	public Action<bool> onClick;
+	public Action<AgendaToggleControl> onClick;
 	
 	private bool _isSelected;
 	private bool _isOver;

@@ -76,7 +76,7 @@ public class AvatarSelectionView : BaseView
 	private void HandleConfirmClick()
 	{
 		Game.instance.session.avatar = _selectedCanidate.avatar;
-		Game.instance.session.gender = _selectedCanidate.avatar < AvatarType.BobMale ? GenderType.Female : GenderType.Male;
+		Game.instance.session.gender = _selectedCanidate.avatar < AvatarType.Avatar6 ? GenderType.Female : GenderType.Male;
 		Game.instance.RandomizeSpeakerAndVp();
 
 		string[] nationIds = ContentManager.instance.GetWarNationIds();

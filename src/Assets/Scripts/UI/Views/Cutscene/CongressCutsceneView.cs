@@ -72,7 +72,7 @@ public class CongressCutsceneView : BaseView
 			DestroyImmediate(child.gameObject);
 		}
 		
-		_avatarControl = Util.Mount(avatar < AvatarType.BobMale ? _femaleAvatarPrefab : _maleAvatarPrefab, _playerMount);
+		_avatarControl = Util.Mount(avatar < AvatarType.Avatar6 ? _femaleAvatarPrefab : _maleAvatarPrefab, _playerMount);
 		_avatarControl.SetAvatar(avatar);
 	}
 	

@@ -1,0 +1,8 @@
+public enum IssueType
+{
+	Deficit,
+	Education,
+	Energy,
+	Health,
+	Security
+}

@@ -1,0 +1,5 @@
+public enum GameDifficultyType
+{
+	Normal,
+	Fast
+}

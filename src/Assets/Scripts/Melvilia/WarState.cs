@@ -1,0 +1,5 @@
+public enum WarState
+{
+	Peace,
+	War
+}

@@ -1,0 +1,8 @@
+public enum GameEventType
+{
+	CongressInvitationEvent,
+	CongressExpirationEvent,
+	TaskEvent,
+	WarEvent,
+	AideEvent
+}

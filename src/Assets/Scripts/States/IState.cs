@@ -1,0 +1,6 @@
+using SimpleJSON;
+
+public interface IState
+{
+	JSONNode json { get; set; }
+}

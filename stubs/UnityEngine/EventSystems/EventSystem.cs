@@ -1,0 +1,167 @@
+// Stands in for Unity's UnityEngine.EventSystems.EventSystem: the terminal's mouse (click, type) and screen (look).
+using System;
+using System.Text;
+using UnityEngine.UI;
+
+namespace UnityEngine.EventSystems
+{
+	public static class EventSystem
+	{
+		#region Mouse
+
+		// Presses what is at the path: a Button's onClick, a Toggle, else the object's pointer handlers.
+		public static bool Click(string path)
+		{
+			GameObject target = GameObject.Find(path);
+			if (target == null) return false;
+
+			Button button = target.GetComponent<Button>();
+			if (button != null && button.isActiveAndEnabled && button.interactable)
+			{
+				Execute(() => button.onClick.Invoke());
+				return true;
+			}
+
+			Toggle toggle = target.GetComponent<Toggle>();
+			if (toggle != null && toggle.isActiveAndEnabled && toggle.interactable)
+			{
+				Execute(() => toggle.isOn = toggle.group != null || !toggle.isOn);
+				return true;
+			}
+
+			return Press(target);
+		}
+
+		// Sets the text of the InputField at the path.
+		public static bool Type(string path, string text)
+		{
+			GameObject target = GameObject.Find(path);
+			if (target == null) return false;
+
+			InputField field = target.GetComponent<InputField>();
+			if (field == null || !field.isActiveAndEnabled || !field.interactable) return false;
+
+			field.text = text;
+			return true;
+		}
+
+		// Every pointer handler on the object gets Enter, then Down, then Up, then Exit.
+		private static bool Press(GameObject target)
+		{
+			IEventSystemHandler[] handlers = target.GetComponents<IEventSystemHandler>();
+			PointerEventData data = new PointerEventData(target);
+			bool pressed = false;
+
+			foreach (IEventSystemHandler handler in handlers)
+			{
+				IPointerEnterHandler enter = handler as IPointerEnterHandler;
+				if (enter != null && IsLive(handler)) { Execute(() => enter.OnPointerEnter(data)); pressed = true; }
+			}
+			foreach (IEventSystemHandler handler in handlers)
+			{
+				IPointerDownHandler down = handler as IPointerDownHandler;
+				if (down != null && IsLive(handler)) { Execute(() => down.OnPointerDown(data)); pressed = true; }
+			}
+			foreach (IEventSystemHandler handler in handlers)
+			{
+				IPointerUpHandler up = handler as IPointerUpHandler;
+				if (up != null && IsLive(handler)) { Execute(() => up.OnPointerUp(data)); pressed = true; }
+			}
+			foreach (IEventSystemHandler handler in handlers)
+			{
+				IPointerExitHandler exit = handler as IPointerExitHandler;
+				if (exit != null && IsLive(handler)) { Execute(() => exit.OnPointerExit(data)); pressed = true; }
+			}
+			return pressed;
+		}
+
+		// As Unity's event system: an exception in a handler is logged and the others still run.
+		private static void Execute(Action call)
+		{
+			try
+			{
+				call();
+			}
+			catch (Exception e)
+			{
+				Reflect.Report(e);
+			}
+		}
+
+		private static bool IsLive(IEventSystemHandler handler)
+		{
+			Behaviour behaviour = handler as Behaviour;
+			if (behaviour != null) return behaviour.isActiveAndEnabled;
+			Component component = handler as Component;
+			return component != null && component.gameObject.activeInHierarchy;
+		}
+
+		#endregion
+
+		#region Screen
+
+		// One line per text, button and toggle on the screen, in hierarchy order, each starting with its path.
+		public static string Look()
+		{
+			StringBuilder screen = new StringBuilder();
+			foreach (Canvas canvas in Object.FindObjectsOfType<Canvas>())
+			{
+				if (!canvas.isActiveAndEnabled || IsInsideCanvas(canvas.transform.parent)) continue;
+				Look(canvas.gameObject, canvas.gameObject.name, screen);
+			}
+			return screen.ToString();
+		}
+
+		private static void Look(GameObject gameObject, string path, StringBuilder screen)
+		{
+			if (!gameObject.activeInHierarchy) return;
+
+			foreach (Component component in gameObject.GetComponents<Component>())
+			{
+				Text text = component as Text;
+				InputField field = component as InputField;
+				Button button = component as Button;
+				Toggle toggle = component as Toggle;
+
+				if (text != null && text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text))
+				{
+					screen.Append(path).Append(": \"").Append(OneLine(text.text)).Append("\"\n");
+				}
+				else if (field != null && field.isActiveAndEnabled && !string.IsNullOrEmpty(field.text))
+				{
+					screen.Append(path).Append(": \"").Append(OneLine(field.text)).Append("\"\n");
+				}
+				else if (button != null && button.isActiveAndEnabled && button.interactable)
+				{
+					screen.Append(path).Append(" [button]\n");
+				}
+				else if (toggle != null && toggle.isActiveAndEnabled && toggle.interactable)
+				{
+					screen.Append(path).Append(toggle.isOn ? " [toggle on]\n" : " [toggle off]\n");
+				}
+			}
+
+			foreach (Transform child in gameObject.transform)
+			{
+				Look(child.gameObject, path + "/" + child.gameObject.name, screen);
+			}
+		}
+
+		private static bool IsInsideCanvas(Transform transform)
+		{
+			for (; transform != null; transform = transform.parent)
+			{
+				Canvas canvas = transform.GetComponent<Canvas>();
+				if (canvas != null && canvas.isActiveAndEnabled) return true;
+			}
+			return false;
+		}
+
+		private static string OneLine(string text)
+		{
+			return text.Replace("\r", "").Replace("\n", "\\n");
+		}
+
+		#endregion
+	}
+}

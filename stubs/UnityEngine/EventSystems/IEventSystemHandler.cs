@@ -1,0 +1,7 @@
+// Stands in for Unity's UnityEngine.EventSystems.IEventSystemHandler.
+namespace UnityEngine.EventSystems
+{
+	public interface IEventSystemHandler
+	{
+	}
+}

@@ -1,0 +1,108 @@
+// Stands in for Unity's UnityEngine.Animator: parameters, and animations that take no time.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Animator : Behaviour
+	{
+		// Stand-in only: raised on the animator's next update after a change (StateListener fires its handlers).
+		public event Action onAnimated;
+
+		public float speed = 1f;
+
+		private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
+		private readonly Dictionary<string, int> _integers = new Dictionary<string, int>();
+		private readonly HashSet<string> _triggers = new HashSet<string>();
+		private readonly Dictionary<Type, StateMachineBehaviour> _behaviours = new Dictionary<Type, StateMachineBehaviour>();
+		private bool _isInitialized;
+		private bool _changed;
+
+		#region Properties
+
+		public bool isInitialized { get { return _isInitialized; } }
+
+		#endregion
+
+		#region Hooks
+
+		private void OnEnable()
+		{
+			_isInitialized = true;
+		}
+
+		private void OnDisable()
+		{
+			_isInitialized = false;
+		}
+
+		private void Update()
+		{
+			if (!_changed) return;
+			_changed = false;
+			_triggers.Clear();
+			if (onAnimated != null) onAnimated();
+			foreach (StateMachineBehaviour behaviour in new List<StateMachineBehaviour>(_behaviours.Values))
+			{
+				behaviour.OnStateEnter(this, new AnimatorStateInfo(), 0);
+			}
+		}
+
+		#endregion
+
+		#region Parameters
+
+		public void SetBool(string name, bool value)
+		{
+			_bools[name] = value;
+			MarkChanged();
+		}
+
+		public bool GetBool(string name)
+		{
+			bool value;
+			return _bools.TryGetValue(name, out value) ? value : _triggers.Contains(name);
+		}
+
+		public void SetInteger(string name, int value)
+		{
+			_integers[name] = value;
+			MarkChanged();
+		}
+
+		public int GetInteger(string name)
+		{
+			int value;
+			return _integers.TryGetValue(name, out value) ? value : 0;
+		}
+
+		public void SetTrigger(string name)
+		{
+			_triggers.Add(name);
+			MarkChanged();
+		}
+
+		// Stand-in only: the states run again on the next update.
+		public void MarkChanged()
+		{
+			_changed = true;
+		}
+
+		#endregion
+
+		#region Behaviours
+
+		public T[] GetBehaviours<T>() where T : StateMachineBehaviour
+		{
+			StateMachineBehaviour behaviour;
+			if (!_behaviours.TryGetValue(typeof(T), out behaviour))
+			{
+				behaviour = (StateMachineBehaviour)Activator.CreateInstance(typeof(T));
+				_behaviours[typeof(T)] = behaviour;
+			}
+			return new T[] { (T)behaviour };
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test runs on a freshly built scene, built and driven the way play/ does it.
+/// </summary>
+public abstract class SceneTest
+{
+	protected SceneTest(bool server = false, bool raldera = false)
+	{
+		if(server && !BraneVan.Server.isRunning)
+		{
+			BraneVan.Server.Start(WebPort());
+		}
+		else if(!server && BraneVan.Server.isRunning)
+		{
+			BraneVan.Server.Stop();
+		}
+
+		Engine.Reset();
+		Page.ralderaEnabled = raldera;
+		Program.BuildScene();
+		Engine.Run(3f);
+	}
+
+	/// <summary>
+	/// One line of input as play reads it, then 1 s of game time; returns what was printed.
+	/// </summary>
+	protected static string Input(string line)
+	{
+		StringWriter writer = new StringWriter();
+		TextWriter stdout = Console.Out;
+		Console.SetOut(writer);
+		try
+		{
+			Program.HandleInput(line);
+			Engine.Run(1f);
+		}
+		finally
+		{
+			Console.SetOut(stdout);
+		}
+		return writer.ToString();
+	}
+
+	protected static string Look()
+	{
+		return EventSystem.Look();
+	}
+
+	protected static T View<T>() where T : BaseView
+	{
+		return ViewManager.instance.GetView<T>();
+	}
+
+	private static int WebPort()
+	{
+		string config = Resources.Load<TextAsset>("WebConfig").text;
+		return new Uri(SimpleJSON.JSONNode.Parse(config)["url"].Value).Port;
+	}
+}
