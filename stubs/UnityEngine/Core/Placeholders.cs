@@ -12,6 +12,9 @@ namespace UnityEngine
 		private const int maxDepth = 8;
 		internal const int arrayLength = 12;
 		private static readonly Dictionary<Type, Type> _concrete = new Dictionary<Type, Type>();
+		private static readonly Dictionary<Type, Type[]> _required = new Dictionary<Type, Type[]>();
+		// The types being filled, outermost first: a type gets no placeholder of itself inside itself.
+		private static readonly List<Type> _chain = new List<Type>();
 
 		#region AddComponent
 
@@ -23,12 +26,9 @@ namespace UnityEngine
 				return null;
 			}
 			if (typeof(Transform).IsAssignableFrom(type)) return gameObject.transform;
-			foreach (RequireComponentAttribute require in type.GetCustomAttributes<RequireComponentAttribute>(true))
+			foreach (Type required in Required(type))
 			{
-				foreach (Type required in new Type[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-				{
-					if (required != null && (object)gameObject.GetComponent(required) == null) AddComponent(gameObject, required, depth);
-				}
+				if ((object)gameObject.GetComponent(required) == null) AddComponent(gameObject, required, depth);
 			}
 			Component component = (Component)SerializedFields.NewInstance(type);
 			component._gameObject = gameObject;
@@ -42,6 +42,23 @@ namespace UnityEngine
 			return component;
 		}
 
+		private static Type[] Required(Type type)
+		{
+			Type[] required;
+			if (_required.TryGetValue(type, out required)) return required;
+			List<Type> found = new List<Type>();
+			foreach (RequireComponentAttribute require in type.GetCustomAttributes<RequireComponentAttribute>(true))
+			{
+				foreach (Type item in new Type[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+				{
+					if (item != null) found.Add(item);
+				}
+			}
+			required = found.ToArray();
+			_required[type] = required;
+			return required;
+		}
+
 		#endregion
 
 		#region Filling
@@ -51,16 +68,24 @@ namespace UnityEngine
 		{
 			List<Toggle> toggles = new List<Toggle>();
 			ToggleGroup group = null;
-			foreach (FieldInfo field in SerializedFields.Of(target.GetType()))
+			_chain.Add(target.GetType());
+			try
 			{
-				object value = field.GetValue(target);
-				if (value == null && field.DeclaringType.Assembly != SerializedFields.standIn)
+				foreach (FieldInfo field in SerializedFields.Of(target.GetType()))
 				{
-					bool asset = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-					value = Make(field.FieldType, field.Name, container, depth, asset);
-					if (value != null) field.SetValue(target, value);
+					object value = field.GetValue(target);
+					if (value == null && field.DeclaringType.Assembly != SerializedFields.standIn)
+					{
+						bool asset = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+						value = Make(field.FieldType, field.Name, container, depth, asset);
+						if (value != null) field.SetValue(target, value);
+					}
+					Collect(value, toggles, ref group);
 				}
-				Collect(value, toggles, ref group);
+			}
+			finally
+			{
+				_chain.RemoveAt(_chain.Count - 1);
 			}
 			Component component = target as Component;
 			if ((object)group == null && (object)component != null) group = component.gameObject.GetComponent<ToggleGroup>();
@@ -86,6 +111,7 @@ namespace UnityEngine
 		}
 
 		// A blank value for a field of that type named name; null when there is none to give.
+		// An array of a type being filled is empty (a waypoint's connections), a field of it null.
 		internal static object Make(Type type, string name, Container container, int depth, bool asset)
 		{
 			if (type == typeof(string)) return "";
@@ -93,8 +119,8 @@ namespace UnityEngine
 			{
 				if (type.GetArrayRank() != 1) return null;
 				Type elementType = type.GetElementType();
-				Array array = Array.CreateInstance(elementType, arrayLength);
-				for (int index = 0; index < arrayLength; index++)
+				Array array = Array.CreateInstance(elementType, _chain.Contains(elementType) ? 0 : arrayLength);
+				for (int index = 0; index < array.Length; index++)
 				{
 					object item = Make(elementType, name + "[" + index + "]", container, depth, asset);
 					if (item != null) array.SetValue(item, index);
@@ -102,6 +128,7 @@ namespace UnityEngine
 				return array;
 			}
 			if (SerializedFields.IsList(type)) return Activator.CreateInstance(type);
+			if (_chain.Contains(type)) return null;
 			if (type == typeof(GameObject))
 			{
 				return depth < maxDepth ? new GameObject(name, false) : null;

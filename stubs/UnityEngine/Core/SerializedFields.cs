@@ -23,7 +23,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo field in current.GetFields(declared))
 				{
-					if (field.IsInitOnly || field.IsLiteral || field.IsNotSerialized || names.Contains(field.Name)) continue;
+					if (field.IsInitOnly || field.IsLiteral || field.IsDefined(typeof(NonSerializedAttribute), false) || names.Contains(field.Name)) continue;
 					if (!field.IsPublic && field.GetCustomAttribute<SerializeFieldAttribute>() == null) continue;
 					if (typeof(Delegate).IsAssignableFrom(field.FieldType)) continue;
 					names.Add(field.Name);
@@ -50,7 +50,7 @@ namespace UnityEngine
 			if (type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)) return false;
 			if (type.IsArray || type.IsInterface || type.IsAbstract || typeof(Delegate).IsAssignableFrom(type)) return false;
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return false;
-			return type.IsSerializable || type.Assembly == standIn;
+			return type.IsDefined(typeof(SerializableAttribute), false) || type.Assembly == standIn;
 		}
 
 		internal static bool IsList(Type type)

@@ -21,9 +21,8 @@ namespace Utils
 		// Makes a copy of the prefab under the parent, named as the prefab.
 		public static GameObject Mount(GameObject prefab, Transform parent)
 		{
-			GameObject instance = UnityEngine.Object.Instantiate(prefab);
+			GameObject instance = UnityEngine.Object.Instantiate(prefab, parent, false);
 			instance.name = prefab.name;
-			instance.transform.SetParent(parent, false);
 			return instance;
 		}
 

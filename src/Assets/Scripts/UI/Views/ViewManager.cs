@@ -66,9 +66,8 @@ public class ViewManager : MonoBehaviour
 				continue;
 			}
 
-			GameObject viewObject = Instantiate(prefab);
+			GameObject viewObject = Instantiate(prefab, parent, false);
 			viewObject.name = type.Name;
-			viewObject.transform.SetParent(parent, false);
 
 			BaseView view = viewObject.GetComponent(type) as BaseView;
 			if(view == null)
