@@ -48,6 +48,41 @@ public abstract class SceneTest
 		return writer.ToString();
 	}
 
+	/// <summary>
+	/// Clicks what is at the path, as play's `click`, then 1 s of game time.
+	/// </summary>
+	protected static void Click(string path)
+	{
+		Assert.True(EventSystem.Click(path), "nothing to click at " + path);
+		Engine.Run(1f);
+	}
+
+	/// <summary>
+	/// From the title menu: a new Normal game as the avatar, through the opening intermission, into the inauguration turn.
+	/// </summary>
+	protected static void StartNewGame(int avatar = 7)
+	{
+		Click("MidCanvas/TitleMenuView/_buttonNewGame");
+		Click("FrontCanvas/GenericMessageView/_okayButton");
+		Engine.Run(3f);
+		Click("MidCanvas/AvatarSelectionView/Avatar" + avatar + "/_toggle");
+		Click("MidCanvas/AvatarSelectionView/_buttonConfirm");
+		Engine.Run(5f);
+		ContinueIntermission();
+	}
+
+	/// <summary>
+	/// Clicks the intermission's continue button until the intermission is over.
+	/// </summary>
+	protected static void ContinueIntermission()
+	{
+		for(int i = 0; i < 20 && View<IntermissionView>().gameObject.activeSelf; i++)
+		{
+			Click("MidCanvas/IntermissionView/_buttonContinue");
+		}
+		Assert.False(View<IntermissionView>().gameObject.activeSelf);
+	}
+
 	protected static string Look()
 	{
 		return EventSystem.Look();

@@ -9,4 +9,5 @@ public class StartTests : SceneTest
 		Assert.False(View<LoadingView>().gameObject.activeSelf);
 		Assert.Contains("MidCanvas/TitleMenuView/_buttonNewGame [button]", Look());
 	}
+
 }
