@@ -193,12 +193,12 @@ public static class Page
 			answer();
 	}
 
+	// A restart of the game reloads the page: Raldera keeps the player's save, as its server would.
 	private static void HandleReset()
 	{
 		_calls.Clear();
 		_answers.Clear();
 		_signedIn = false;
-		_save = EMPTY_SAVE;
 		_lastImage = null;
 	}
 

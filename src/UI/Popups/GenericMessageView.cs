@@ -30,7 +30,7 @@ public class GenericMessageView : BaseView
 		_content.text = message;
 		_onOkayClick = onDismiss;
 
-		_okayButton.GetComponentInChildren<Text>().text = okayString;
+		_okayButton.GetComponentInChildren<Text>(true).text = okayString;
 
 		_okayButton.gameObject.SetActive(true);
 		_noButton.gameObject.SetActive(false);
@@ -50,8 +50,8 @@ public class GenericMessageView : BaseView
 			_onOkayClick = onCancel;
 			_onYesClick = onAccept;
 
-			_okayButton.GetComponentInChildren<Text>().text = noString;
-			_yesButton.GetComponentInChildren<Text>().text = yesString;
+			_okayButton.GetComponentInChildren<Text>(true).text = noString;
+			_yesButton.GetComponentInChildren<Text>(true).text = yesString;
 
 			_okayButton.gameObject.SetActive(true);
 			_noButton.gameObject.SetActive(false);
@@ -62,8 +62,8 @@ public class GenericMessageView : BaseView
 			_onNoClick = onCancel;
 			_onYesClick = onAccept;
 
-			_noButton.GetComponentInChildren<Text>().text = noString;
-			_yesButton.GetComponentInChildren<Text>().text = yesString;
+			_noButton.GetComponentInChildren<Text>(true).text = noString;
+			_yesButton.GetComponentInChildren<Text>(true).text = yesString;
 
 			_okayButton.gameObject.SetActive(false);
 			_noButton.gameObject.SetActive(true);

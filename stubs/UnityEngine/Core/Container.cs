@@ -29,6 +29,14 @@ namespace UnityEngine
 			return new Container(this, name);
 		}
 
+		// Its child of that name, when one is there already.
+		internal GameObject Existing(string name)
+		{
+			GameObject gameObject = _gameObject ?? (_parent == null ? null : _parent.Existing(_name));
+			Transform child = (object)gameObject == null ? null : gameObject.transform.Find(name);
+			return (object)child == null ? null : child.gameObject;
+		}
+
 		internal GameObject Get()
 		{
 			if ((object)_gameObject != null) return _gameObject;

@@ -14,6 +14,7 @@ namespace UnityEngine
 		internal double _waitUntil;
 		internal int _yieldFrame;
 		internal bool _yieldedAtEndOfFrame;
+		internal long _yieldOrder;
 		internal bool _done;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)

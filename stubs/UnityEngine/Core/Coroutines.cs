@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -10,6 +11,7 @@ namespace UnityEngine
 	{
 		private static readonly List<Coroutine> _running = new List<Coroutine>();
 		private static bool _atEndOfFrame;
+		private static long _yields;
 
 		#region Start and stop
 
@@ -69,11 +71,11 @@ namespace UnityEngine
 
 		#region Running
 
-		// Resumes each waiting coroutine whose wait is over: after Update, or at the end of the frame.
+		// Resumes each waiting coroutine whose wait is over, in the order they yielded (as Unity): after Update, or at the end of the frame.
 		internal static void Run(bool endOfFrame)
 		{
 			_atEndOfFrame = endOfFrame;
-			foreach (Coroutine coroutine in _running.ToArray())
+			foreach (Coroutine coroutine in _running.OrderBy(coroutine => coroutine._yieldOrder).ToArray())
 			{
 				if (coroutine._done) continue;
 				if (!Object.IsAlive(coroutine._owner)) coroutine._done = true;
@@ -131,6 +133,7 @@ namespace UnityEngine
 				coroutine._wait = current;
 				coroutine._yieldFrame = Time._frameCount;
 				coroutine._yieldedAtEndOfFrame = _atEndOfFrame;
+				coroutine._yieldOrder = ++_yields;
 				WaitForSeconds seconds = current as WaitForSeconds;
 				if (seconds != null) coroutine._waitUntil = Time._time + seconds._seconds;
 				return;

@@ -197,6 +197,8 @@ namespace UnityEngine
 			{
 				Component component = current[dropped] as Component;
 				GameObject gameObject = (object)component != null ? component.gameObject : current[dropped] as GameObject;
+				// a [Serializable] item's objects are under its own child of the container
+				if ((object)gameObject == null && current[dropped] != null && !(current[dropped] is Object) && container != null) gameObject = container.Existing(name + "[" + dropped + "]");
 				if ((object)gameObject != null && gameObject.name == name + "[" + dropped + "]") Object.DestroyImmediate(gameObject);
 			}
 			return result;

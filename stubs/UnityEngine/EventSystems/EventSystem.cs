@@ -12,7 +12,7 @@ namespace UnityEngine.EventSystems
 		// Presses what is at the path: a Button's onClick, a Toggle, else the object's pointer handlers.
 		public static bool Click(string path)
 		{
-			GameObject target = GameObject.Find(path);
+			GameObject target = Find(path);
 			if (target == null) return false;
 
 			Button button = target.GetComponent<Button>();
@@ -35,7 +35,7 @@ namespace UnityEngine.EventSystems
 		// Sets the text of the InputField at the path.
 		public static bool Type(string path, string text)
 		{
-			GameObject target = GameObject.Find(path);
+			GameObject target = Find(path);
 			if (target == null) return false;
 
 			InputField field = target.GetComponent<InputField>();
@@ -43,6 +43,34 @@ namespace UnityEngine.EventSystems
 
 			field.text = text;
 			return true;
+		}
+
+		// The active object at a path as look prints it: "name#n" is the n-th active child of that name, "name" the first.
+		private static GameObject Find(string path)
+		{
+			string[] parts = path.Split('/');
+			GameObject current = GameObject.FindActive(parts[0]);
+			for (int i = 1; i < parts.Length && (object)current != null; i++)
+			{
+				int mark = parts[i].LastIndexOf('#');
+				int number = 1;
+				string name = parts[i];
+				if (mark > 0 && int.TryParse(parts[i].Substring(mark + 1), out number))
+				{
+					name = parts[i].Substring(0, mark);
+				}
+				GameObject next = null;
+				foreach (Transform child in current.transform)
+				{
+					if (child.gameObject.name == name && child.gameObject.activeInHierarchy && --number == 0)
+					{
+						next = child.gameObject;
+						break;
+					}
+				}
+				current = next;
+			}
+			return current;
 		}
 
 		// Every pointer handler on the object gets Enter, then Down, then Up, then Exit.
@@ -143,8 +171,20 @@ namespace UnityEngine.EventSystems
 
 			foreach (Transform child in gameObject.transform)
 			{
-				Look(child.gameObject, path + "/" + child.gameObject.name, screen);
+				Look(child.gameObject, path + "/" + Name(child), screen);
 			}
+		}
+
+		// The child's name, with "#n" when it is the n-th active child of that name (n > 1).
+		private static string Name(Transform child)
+		{
+			int number = 0;
+			foreach (Transform sibling in child.parent)
+			{
+				if (sibling.gameObject.name == child.gameObject.name && sibling.gameObject.activeInHierarchy) number++;
+				if (ReferenceEquals(sibling, child)) break;
+			}
+			return number > 1 ? child.gameObject.name + "#" + number : child.gameObject.name;
 		}
 
 		private static bool IsInsideCanvas(Transform transform)

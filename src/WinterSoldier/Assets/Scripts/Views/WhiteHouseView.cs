@@ -214,9 +214,26 @@ public class WhiteHouseView : BaseView
 		}
 	}
 
+	// Every policy still on the bill has a vote: one thumb of each shown pair is on
+	private bool AreAllPoliciesVoted()
+	{
+		Toggle[] thumbs = _lawProposal.GetComponentsInChildren<Toggle>();
+		int voted = 0;
+
+		foreach(Toggle thumb in thumbs)
+		{
+			if(thumb.isOn)
+			{
+				voted++;
+			}
+		}
+
+		return voted * 2 == thumbs.Length;
+	}
+
 	private void UpdateSignature()
 	{
-		bool anyVetoed = _lawProposal.areAnyPolicyVetoed;
+		bool anyVetoed = AreAllPoliciesVoted() && _lawProposal.areAnyPolicyVetoed;
 		bool allApproved = !anyVetoed && _lawProposal.areAllPoliciesApproved;
 
 		_signature.signButtonEnabled = allApproved;

@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+public class LoginTests : SceneTest, IDisposable
+{
+	private const string MOBILE = "MidCanvas/LoginView/_mobileLogin/";
+
+	private readonly string _prefsFile = Path.Combine(Path.GetTempPath(), "LoginTests-" + Guid.NewGuid() + ".json");
+
+	public LoginTests() : base(server: true)
+	{
+	}
+
+	public void Dispose()
+	{
+		File.Delete(_prefsFile);
+	}
+
+	[Fact]
+	public void SignInToBraneVan()
+	{
+		SignIn("alice", "secret");
+
+		Assert.True(WebManager.instance.isLoggedIn);
+		Assert.False(View<LoginView>().gameObject.activeSelf);
+		Assert.Contains("MidCanvas/TitleMenuView/_buttonNewGame [button]", Look());
+	}
+
+	[Fact]
+	public void RefusedSignInsSayWhy()
+	{
+		SignIn("alice", "wrong");
+		Assert.Contains(MOBILE + "state2/errorMessage: \"Wrong user name or password.\"", Look());
+		Assert.False(WebManager.instance.isLoggedIn);
+
+		SignIn("bob", "secret");
+		Assert.Contains(MOBILE + "state2/unverifiedMessage: \"Please verify your braneVan account by email first.\"", Look());
+		Assert.DoesNotContain("errorMessage", Look());
+		Assert.False(WebManager.instance.isLoggedIn);
+		Assert.True(View<LoginView>().gameObject.activeSelf);
+
+		Assert.Contains("Login failed!", Input("login alice wrong"));
+		Assert.False(WebManager.instance.isLoggedIn);
+	}
+
+	[Fact]
+	public void DesktopLinksAndNoThanks()
+	{
+		Click("MidCanvas/LoginView/_desktopLogin/buttonLogin");
+		Click("MidCanvas/LoginView/_desktopLogin/buttonRegister");
+		Assert.Contains("goToLogin \"\"", Page.calls);
+		Assert.Contains("goToRegister \"\"", Page.calls);
+
+		Click(MOBILE + "buttonNoThanks");
+		Assert.True(View<TitleMenuView>().gameObject.activeSelf);
+		Assert.False(View<LoginView>().gameObject.activeSelf);
+		Assert.False(WebManager.instance.isLoggedIn);
+	}
+
+	[Fact]
+	public void RememberedUserContinuesOrLogsOutAfterRestart()
+	{
+		PlayerPrefs.filePath = _prefsFile;
+		Assert.Contains("Login success!", Input("login alice secret"));
+
+		Restart();
+		Assert.Contains("FrontCanvas/GenericMessageView/_content: \"Alice Example is already logged in. Continue as Alice Example?\"", Look());
+		Click("FrontCanvas/GenericMessageView/_yesButton");
+		Assert.True(WebManager.instance.isLoggedIn);
+		Assert.True(View<TitleMenuView>().gameObject.activeSelf);
+
+		Restart();
+		Click("FrontCanvas/GenericMessageView/_noButton");
+		Assert.False(WebManager.instance.isLoggedIn);
+		Assert.True(View<LoginView>().gameObject.activeSelf);
+
+		Restart();
+		Assert.True(View<LoginView>().gameObject.activeSelf);
+		Assert.False(View<GenericMessageView>().gameObject.activeSelf);
+	}
+
+	private static void SignIn(string user, string pass)
+	{
+		Click(MOBILE + "buttonLogin");
+		Assert.True(EventSystem.Type(MOBILE + "userField", user));
+		Assert.True(EventSystem.Type(MOBILE + "passField", pass));
+		Click(MOBILE + "buttonContinue");
+	}
+
+	/// <summary>
+	/// Quits and starts again with the same PlayerPrefs file.
+	/// </summary>
+	private void Restart()
+	{
+		PlayerPrefs.Save();
+		Engine.Reset();
+		PlayerPrefs.filePath = _prefsFile;
+		Program.BuildScene();
+		Engine.Run(3f);
+	}
+}
