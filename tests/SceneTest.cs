@@ -83,6 +83,49 @@ public abstract class SceneTest
 		Assert.False(View<IntermissionView>().gameObject.activeSelf);
 	}
 
+	/// <summary>
+	/// A new game past the inauguration (issue Education) and the Welcome intermission, into year 1, aide dismissed.
+	/// Without a new game: from the current turn into the next one.
+	/// </summary>
+	protected static void IntoFirstYear(bool newGame = true)
+	{
+		if(newGame)
+		{
+			StartNewGame();
+			DismissAide();
+		}
+		Input("setissue Education");
+		Input("endturn");
+		ContinueIntermission();
+		Engine.Run(2f);
+		DismissAide();
+	}
+
+	/// <summary>
+	/// Clicks through the aide's messages until the aide is gone.
+	/// </summary>
+	protected static void DismissAide()
+	{
+		for(int i = 0; i < 10 && View<AideView>().gameObject.activeSelf; i++)
+		{
+			Click("MidCanvas/AideView/_speechBubble/_dismissButton");
+		}
+		Assert.False(View<AideView>().gameObject.activeSelf);
+	}
+
+	/// <summary>
+	/// Quits and starts play again: PlayerPrefs saved to and read back from the same file.
+	/// </summary>
+	protected static void Restart()
+	{
+		string prefsFile = PlayerPrefs.filePath;
+		PlayerPrefs.Save();
+		Engine.Reset();
+		PlayerPrefs.filePath = prefsFile;
+		Program.BuildScene();
+		Engine.Run(3f);
+	}
+
 	protected static string Look()
 	{
 		return EventSystem.Look();

@@ -115,25 +115,5 @@ public class AideTests : SceneTest
 
 	#region Steps
 
-	private static void IntoFirstYear()
-	{
-		StartNewGame();
-		DismissAide();
-		Input("setissue Education");
-		Input("endturn");
-		ContinueIntermission();
-		Engine.Run(2f);
-		DismissAide();
-	}
-
-	private static void DismissAide()
-	{
-		for(int i = 0; i < 5 && View<AideView>().gameObject.activeSelf; i++)
-		{
-			Click(Bubble + "_dismissButton");
-		}
-		Assert.False(View<AideView>().gameObject.activeSelf);
-	}
-
 	#endregion
 }

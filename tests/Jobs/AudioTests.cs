@@ -85,15 +85,6 @@ public class AudioTests : SceneTest
 		Assert.Equal(volume, SoundManager.GetVolume(SoundChannel.BG));
 	}
 
-	private static void DismissAide()
-	{
-		for(int i = 0; i < 10 && View<AideView>().gameObject.activeSelf; i++)
-		{
-			Click("MidCanvas/AideView/_speechBubble/_dismissButton");
-		}
-		Assert.False(View<AideView>().gameObject.activeSelf);
-	}
-
 	private static string[] Music()
 	{
 		return SoundManager.playing.Where(sound => sound.channel == SoundChannel.BG).Select(sound => sound.name).ToArray();

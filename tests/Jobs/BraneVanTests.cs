@@ -74,14 +74,6 @@ public class BraneVanTests : SceneTest
 		Assert.Equal("", PlayerPrefs.GetString(WebManager.instance.displayNameKey));
 	}
 
-	private static void DismissAide()
-	{
-		for(int i = 0; i < 5 && Look().Contains("MidCanvas/AideView/_speechBubble/_dismissButton [button]"); i++)
-		{
-			Click("MidCanvas/AideView/_speechBubble/_dismissButton");
-		}
-	}
-
 	private static JSONNode ServerUser(string user)
 	{
 		using(HttpClient client = new HttpClient())

@@ -92,15 +92,6 @@ public class ComponentTests : SceneTest
 		Assert.Equal(new string[] { "enter start", "exit start", "enter done", "entered done", "exit done" }, log);
 	}
 
-	private static void DismissAide()
-	{
-		for(int i = 0; i < 10 && View<AideView>().gameObject.activeSelf; i++)
-		{
-			Click("MidCanvas/AideView/_speechBubble/_dismissButton");
-		}
-		Assert.False(View<AideView>().gameObject.activeSelf);
-	}
-
 	// An object under the parent carrying the component with its inspector values, activated once they are set.
 	private static T Place<T>(string name, string parent, params object[] values) where T : Component
 	{

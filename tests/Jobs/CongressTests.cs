@@ -76,27 +76,6 @@ public class CongressTests : SceneTest
 
 	#region Steps
 
-	// A new game with Education as the issue, past the inauguration into the first timed year.
-	private static void IntoFirstYear()
-	{
-		StartNewGame();
-		DismissAide();
-		Input("setissue Education");
-		Input("endturn");
-		ContinueIntermission();
-		Engine.Run(2f);
-		DismissAide();
-	}
-
-	private static void DismissAide()
-	{
-		for(int i = 0; i < 5 && View<AideView>().gameObject.activeSelf; i++)
-		{
-			Click("MidCanvas/AideView/_speechBubble/_dismissButton");
-		}
-		Assert.False(View<AideView>().gameObject.activeSelf);
-	}
-
 	// Into the Capitol; the congress cutscene runs to its end, then the speech opens.
 	private static void EnterCapitol()
 	{

@@ -205,29 +205,6 @@ public class DelegationTests : SceneTest
 
 	#region Steps
 
-	private static void IntoFirstYear(bool newGame = true)
-	{
-		if(newGame)
-		{
-			StartNewGame();
-			DismissAide();
-		}
-		Input("setissue Education");
-		Input("endturn");
-		ContinueIntermission();
-		Engine.Run(2f);
-		DismissAide();
-	}
-
-	private static void DismissAide()
-	{
-		for(int i = 0; i < 5 && View<AideView>().gameObject.activeSelf; i++)
-		{
-			Click("MidCanvas/AideView/_speechBubble/_dismissButton");
-		}
-		Assert.False(View<AideView>().gameObject.activeSelf);
-	}
-
 	private static void Enter(string building)
 	{
 		Click("BackCanvas/GameplayView/_buildings/" + building + "/_pointerListeners");

@@ -136,15 +136,6 @@ public class EndGameTests : SceneTest
 		Assert.Contains(End + "_buttonReplay [button]", Look());
 	}
 
-	private static void DismissAide()
-	{
-		for(int i = 0; i < 5 && View<AideView>().gameObject.activeSelf; i++)
-		{
-			Click("MidCanvas/AideView/_speechBubble/_dismissButton");
-		}
-		Assert.False(View<AideView>().gameObject.activeSelf);
-	}
-
 	private static string Farewell(string key)
 	{
 		return Game.instance.GetString(key);

@@ -6,8 +6,8 @@ public class HelpTests : YearTest
 	[Fact]
 	public void HelpScreensFromTheHud()
 	{
-		IntoFirstYear();
-		DismissAide();
+		ToFirstYearMessage();
+		CloseAide();
 		Click("MidCanvas/HudView/_buttonHelp");
 		string look = Look();
 		Assert.Contains("HelpView/_textHeader: \"Your Term\"", look);
@@ -32,8 +32,8 @@ public class HelpTests : YearTest
 	[Fact]
 	public void HelpPausesTheClockAndPagesWithinItsGroup()
 	{
-		IntoFirstYear();
-		DismissAide();
+		ToFirstYearMessage();
+		CloseAide();
 
 		// a running clock stops for help and runs again after it
 		Click("MidCanvas/HudView/_buttonHelp");

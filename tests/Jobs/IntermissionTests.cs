@@ -8,10 +8,10 @@ public class IntermissionTests : YearTest
 	[Fact]
 	public void IntermissionSkitsBetweenYears()
 	{
-		IntoFirstYear();
+		ToFirstYearMessage();
 
 		// the year's own intermission at its end
-		DismissAide();
+		CloseAide();
 		Input("endturn");
 		Assert.Equal(new[] { "The first year is over.", "The president is settling in well." }, Skit());
 		Assert.Equal(2, Game.instance.session.currentTurn);
@@ -30,7 +30,7 @@ public class IntermissionTests : YearTest
 	[Fact]
 	public void YearThreeSkitFollowsTheWar()
 	{
-		IntoFirstYear();
+		ToFirstYearMessage();
 
 		Input("showintermission Turn3");
 		Assert.Contains("holds.", Skit()[0]);
@@ -48,7 +48,7 @@ public class IntermissionTests : YearTest
 	[Fact]
 	public void YearFourRatingsPickTheSkits()
 	{
-		IntoFirstYear();
+		ToFirstYearMessage();
 		EndYear();
 		EndYear();
 		Assert.Equal(3, Game.instance.session.currentTurn);

@@ -89,16 +89,4 @@ public class LoginTests : SceneTest, IDisposable
 		Assert.True(EventSystem.Type(MOBILE + "passField", pass));
 		Click(MOBILE + "buttonContinue");
 	}
-
-	/// <summary>
-	/// Quits and starts again with the same PlayerPrefs file.
-	/// </summary>
-	private void Restart()
-	{
-		PlayerPrefs.Save();
-		Engine.Reset();
-		PlayerPrefs.filePath = _prefsFile;
-		Program.BuildScene();
-		Engine.Run(3f);
-	}
 }

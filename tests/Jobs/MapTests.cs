@@ -8,8 +8,8 @@ public class MapTests : YearTest
 	[Fact]
 	public void WalkTheMapIntoABuildingAndOut()
 	{
-		IntoFirstYear();
-		DismissAide();
+		ToFirstYearMessage();
+		CloseAide();
 		GameplayView gameplay = View<GameplayView>();
 		List<string> walked = new List<string>();
 		gameplay.player.onCurrentWaypointChanged += waypoint => walked.Add(waypoint.name);
@@ -51,7 +51,7 @@ public class MapTests : YearTest
 	{
 		// the inauguration: only the Capitol is open
 		StartNewGame();
-		DismissAide();
+		CloseAide();
 		GameplayView gameplay = View<GameplayView>();
 		Image capitolFlash = gameplay.transform.Find("_buildings/capitol/Flash/_buildingImage").GetComponent<Image>();
 		Image defenseFlash = gameplay.transform.Find("_buildings/defense/Flash/_buildingImage").GetComponent<Image>();

@@ -75,25 +75,5 @@ public class QueueTests : SceneTest
 
 	#region Steps
 
-	private static void IntoFirstYear()
-	{
-		StartNewGame();
-		DismissAide();
-		Input("setissue Education");
-		Input("endturn");
-		ContinueIntermission();
-		Engine.Run(2f);
-		DismissAide();
-	}
-
-	private static void DismissAide()
-	{
-		for(int i = 0; i < 5 && View<AideView>().gameObject.activeSelf; i++)
-		{
-			Click("MidCanvas/AideView/_speechBubble/_dismissButton");
-		}
-		Assert.False(View<AideView>().gameObject.activeSelf);
-	}
-
 	#endregion
 }

@@ -141,16 +141,4 @@ public class SaveTests : SceneTest, IDisposable
 		}
 		StartNewGame();
 	}
-
-	/// <summary>
-	/// Quits and starts again with the same PlayerPrefs file (and the same braneVan server and page).
-	/// </summary>
-	private void Restart()
-	{
-		PlayerPrefs.Save();
-		Engine.Reset();
-		PlayerPrefs.filePath = _prefsFile;
-		Program.BuildScene();
-		Engine.Run(3f);
-	}
 }

@@ -147,24 +147,6 @@ public class SessionTests : SceneTest
 
 	#region Steps
 
-	private static void IntoFirstYear()
-	{
-		StartNewGame();
-		for(int i = 0; i < 5 && View<AideView>().gameObject.activeSelf; i++)
-		{
-			Click("MidCanvas/AideView/_speechBubble/_dismissButton");
-		}
-		Input("setissue Education");
-		Input("endturn");
-		ContinueIntermission();
-		Engine.Run(2f);
-		for(int i = 0; i < 5 && View<AideView>().gameObject.activeSelf; i++)
-		{
-			Click("MidCanvas/AideView/_speechBubble/_dismissButton");
-		}
-		Assert.False(View<AideView>().gameObject.activeSelf);
-	}
-
 	// Draws bills until the batch of next bills runs out: the whole batch.
 	private static List<BillTaskContent> DrawBatch(GameSession session)
 	{

@@ -81,16 +81,6 @@ public class TitleMenuTests : SceneTest
 		Assert.Contains(TITLE + "_buttonNewGame [button]", Look());
 	}
 
-	/// <summary>
-	/// Quits and starts again (the save stays on the server).
-	/// </summary>
-	private static void Restart()
-	{
-		Engine.Reset();
-		Program.BuildScene();
-		Engine.Run(3f);
-	}
-
 	private static GameObject Child(string name)
 	{
 		return View<TitleMenuView>().transform.Find(name).gameObject;

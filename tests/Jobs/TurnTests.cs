@@ -6,11 +6,11 @@ public class TurnTests : YearTest
 	[Fact]
 	public void TurnsClockEventsAndEndOfYear()
 	{
-		IntoFirstYear();
+		ToFirstYearMessage();
 		GameSession session = Game.instance.session;
 		Assert.Contains("HudView/_clock/_yearText: \"YEAR 1\"", Look());
 		Assert.Contains("\"Your first year begins. Check the White House mailbox for bills.\"", Look());
-		DismissAide();
+		CloseAide();
 
 		// the bills at 3 s and 12 s come, the diplomacy at 22 s not yet
 		Assert.Contains("Time set to: 20", Input("settime 20"));
@@ -21,7 +21,7 @@ public class TurnTests : YearTest
 
 		// the clock runs out: the year's intermission, then year 2
 		Input("settime 119");
-		DismissAide();
+		CloseAide();
 		Engine.Run(2f);
 		Assert.Contains("IntermissionView/_content: \"The first year is over.\"", Look());
 		ContinueIntermission();
@@ -38,7 +38,7 @@ public class TurnTests : YearTest
 		Assert.Equal(60f, session.approvalRating);
 
 		EndYear();
-		DismissAide();
+		CloseAide();
 		float start = session.approvalRating;
 		float time = Game.instance.turnTimer.time;
 		Engine.Run(5f);
@@ -51,7 +51,7 @@ public class TurnTests : YearTest
 	{
 		// duration -1: the inauguration waits for the agenda however long it takes
 		StartNewGame();
-		DismissAide();
+		CloseAide();
 		Engine.Run(130f);
 		Assert.Equal(0, Game.instance.session.currentTurn);
 		Assert.False(Game.instance.turnTimer.complete);
@@ -60,7 +60,7 @@ public class TurnTests : YearTest
 
 		// a timed year: stopping the clock stops the walk, starting it goes on walking
 		EndYear();
-		DismissAide();
+		CloseAide();
 		GameplayView gameplay = View<GameplayView>();
 		Click("BackCanvas/GameplayView/_buildings/airport/_pointerListeners");
 		Click("MidCanvas/HudView/_buttonHelp");

@@ -180,30 +180,6 @@ public class WhiteHouseTests : SceneTest
 
 	#region Steps
 
-	// Past the inauguration (issue Education unless given before) into the first timed year, its first aide message read.
-	private static void IntoFirstYear(bool newGame = true)
-	{
-		if(newGame)
-		{
-			StartNewGame();
-			DismissAide();
-			Input("setissue Education");
-		}
-		Input("endturn");
-		ContinueIntermission();
-		Engine.Run(2f);
-		DismissAide();
-	}
-
-	private static void DismissAide()
-	{
-		for(int i = 0; i < 5 && View<AideView>().gameObject.activeSelf; i++)
-		{
-			Click("MidCanvas/AideView/_speechBubble/_dismissButton");
-		}
-		Assert.False(View<AideView>().gameObject.activeSelf);
-	}
-
 	private static void WaitForMail(string taskId)
 	{
 		for(int i = 0; i < 30 && !Game.instance.session.mailboxQueue.Contains(taskId); i++)

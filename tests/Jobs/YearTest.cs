@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 /// <summary>
-/// Steps shared by the tests of the timed years: into year 1, past the aide, to the next year.
+/// Steps shared by the tests of the timed years: to the first message of year 1, past the aide and papers, to the next year.
 /// </summary>
 public abstract class YearTest : SceneTest
 {
@@ -10,7 +10,7 @@ public abstract class YearTest : SceneTest
 	/// A new game past the inauguration (issue Education) and the Welcome intermission, into year 1
 	/// until the aide's first message of the year shows.
 	/// </summary>
-	protected static void IntoFirstYear()
+	protected static void ToFirstYearMessage()
 	{
 		StartNewGame();
 		Input("setissue Education");
@@ -22,7 +22,7 @@ public abstract class YearTest : SceneTest
 	/// <summary>
 	/// Clicks through the aide's messages (while its bubble shows) and papers until the aide is gone.
 	/// </summary>
-	protected static void DismissAide()
+	protected static void CloseAide()
 	{
 		for(int i = 0; i < 20 && View<AideView>().gameObject.activeSelf; i++)
 		{
@@ -38,9 +38,9 @@ public abstract class YearTest : SceneTest
 	/// </summary>
 	protected static void EndYear()
 	{
-		DismissAide();
+		CloseAide();
 		Input("endturn");
-		DismissAide();
+		CloseAide();
 		ContinueIntermission();
 		Engine.Run(1f);
 	}

@@ -90,7 +90,7 @@ public class WhiteHouseView : BaseView
 		// mail left on the desk goes back to the mailbox
 		if(_taskId != null)
 		{
-			session.AddMailboxTask(_taskId, true);
+			session.AddMailboxTask(_taskId);
 			_taskId = null;
 		}
 
