@@ -34,11 +34,6 @@ namespace UnityEngine
 
 		#region Public methods
 
-		public int GetInstanceID()
-		{
-			return _instanceId;
-		}
-
 		public override string ToString()
 		{
 			return name + " (" + GetType().Name + ")";

@@ -14,18 +14,6 @@ namespace UnityEngine
 			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
 		}
 
-		public Vector2 sizeDelta
-		{
-			get { return m_SizeDelta; }
-			set { m_SizeDelta = value; }
-		}
-
-		public Vector2 pivot
-		{
-			get { return m_Pivot; }
-			set { m_Pivot = value; }
-		}
-
 		public Vector2 offsetMax
 		{
 			get { return anchoredPosition + Scale(m_SizeDelta, Vector2.one - m_Pivot); }

@@ -65,26 +65,11 @@ namespace UnityEngine
 			SceneState.HandleLiveChange(gameObject, wasLive);
 		}
 
-		public int GetSiblingIndex()
-		{
-			return (object)_parent == null ? SceneState.roots.IndexOf(gameObject) : _parent._children.IndexOf(this);
-		}
-
 		public void SetSiblingIndex(int index)
 		{
 			if ((object)_parent == null) return;
 			_parent._children.Remove(this);
 			_parent._children.Insert(System.Math.Clamp(index, 0, _parent._children.Count), this);
-		}
-
-		public void SetAsLastSibling()
-		{
-			if ((object)_parent != null) SetSiblingIndex(_parent._children.Count);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
 		}
 
 		// A child by a path of names separated by '/', inactive ones included.
@@ -107,15 +92,6 @@ namespace UnityEngine
 				current = next;
 			}
 			return current;
-		}
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; (object)t != null; t = t._parent)
-			{
-				if (ReferenceEquals(t, parent)) return true;
-			}
-			return false;
 		}
 
 		// As Unity: by index, so destroying children while walking them skips some.
@@ -170,12 +146,6 @@ namespace UnityEngine
 		{
 			get { return rotation.eulerAngles; }
 			set { rotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 localEulerAngles
-		{
-			get { return m_LocalRotation.eulerAngles; }
-			set { m_LocalRotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 up { get { return rotation * Vector3.up; } }

@@ -10,9 +10,5 @@ namespace UnityEngine
 			return _alpha;
 		}
 
-		public void SetAlpha(float alpha)
-		{
-			_alpha = alpha;
-		}
 	}
 }
