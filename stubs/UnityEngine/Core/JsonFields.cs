@@ -55,10 +55,11 @@ namespace UnityEngine
 					if ((object)root != null) Debug.LogWarning("View data: " + target.GetType().Name + " has no field " + property.Name);
 					continue;
 				}
-				object value = Convert(field.FieldType, field.GetValue(target), property.Value, field.Name, root, container);
+				object current = field.GetValue(target);
+				object value = Convert(field.FieldType, current, property.Value, field.Name, root, container);
 				PathReference reference = value as PathReference;
-				if (reference != null) _deferred.Add(() => field.SetValue(target, reference.Resolve()));
-				else field.SetValue(target, value);
+				if (reference != null) _deferred.Add(() => field.SetValue(target, Replace(current, field.Name, reference.Resolve())));
+				else field.SetValue(target, property.Value.ValueKind == JsonValueKind.String ? Replace(current, field.Name, value) : value);
 			}
 		}
 
@@ -186,7 +187,8 @@ namespace UnityEngine
 				if (reference != null)
 				{
 					int slot = index;
-					_deferred.Add(() => result[slot] = reference.Resolve());
+					string slotName = name + "[" + index + "]";
+					_deferred.Add(() => result[slot] = Replace(existing, slotName, reference.Resolve()));
 					converted = null;
 				}
 				if (type.IsArray) result[index] = converted;
@@ -230,6 +232,22 @@ namespace UnityEngine
 			else if (target is Component) ApplyFields(target, value, root, new Container(((Component)target).gameObject));
 			else if ((object)target != null) ApplyFields(target, value, root, container);
 			return target;
+		}
+
+		// A placeholder child that a "#path" or a Resources path replaces goes, as the prefab would not have it.
+		private static object Replace(object current, string name, object value)
+		{
+			Component component = current as Component;
+			GameObject placeholder = (object)component != null ? component.gameObject : current as GameObject;
+			if ((object)placeholder == null || placeholder.name != name || (object)placeholder.transform.parent == null) return value;
+			component = value as Component;
+			GameObject kept = (object)component != null ? component.gameObject : value as GameObject;
+			for (Transform t = (object)kept != null ? kept.transform : null; (object)t != null; t = t.parent)
+			{
+				if ((object)t == placeholder.transform) return value;
+			}
+			Object.DestroyImmediate(placeholder);
+			return value;
 		}
 
 		private static object ObjectOf(Type type, GameObject gameObject)
