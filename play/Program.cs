@@ -81,7 +81,7 @@ public static class Program
 		Add<WebManager>();
 		Add<SaveManager>();
 		Add<RalderaConnector>();
-		Add<Optimizer>();
+		JsonUtility.FromJsonOverwrite("{ \"_sdPath\": \"SD/\", \"_hdPath\": \"HD/\" }", Add<Optimizer>());
 		Add<MessageManager>();
 		Add<ConsoleCommands>();
 		Add<Snapthought>();

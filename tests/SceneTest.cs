@@ -136,6 +136,17 @@ public abstract class SceneTest
 		return ViewManager.instance.GetView<T>();
 	}
 
+	/// <summary>
+	/// What the braneVan server stand-in holds for the user.
+	/// </summary>
+	protected static SimpleJSON.JSONNode ServerUser(string user)
+	{
+		using(System.Net.Http.HttpClient client = new System.Net.Http.HttpClient())
+		{
+			return SimpleJSON.JSONNode.Parse(client.GetStringAsync("http://127.0.0.1:" + BraneVan.Server.port + "/users/" + user).Result);
+		}
+	}
+
 	private static int WebPort()
 	{
 		string config = Resources.Load<TextAsset>("WebConfig").text;

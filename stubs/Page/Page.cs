@@ -36,12 +36,6 @@ public static class Page
 		get { return _calls.AsReadOnly(); }
 	}
 
-	// Stand-in only: the save Raldera keeps for the signed-in user.
-	public static string save
-	{
-		get { return _save; }
-	}
-
 	// Stand-in only: the bytes of the last image sent or printed.
 	public static byte[] lastImage
 	{
@@ -154,15 +148,7 @@ public static class Page
 	// The image arrives as base64: its format by magic bytes and its size.
 	private static string DescribeImage(string base64)
 	{
-		byte[] bytes;
-		try
-		{
-			bytes = Convert.FromBase64String(base64 ?? string.Empty);
-		}
-		catch (FormatException)
-		{
-			return "not base64";
-		}
+		byte[] bytes = Convert.FromBase64String(base64 ?? string.Empty);
 		_lastImage = bytes;
 
 		string format = "unknown format";

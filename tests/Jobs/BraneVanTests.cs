@@ -1,4 +1,3 @@
-using System.Net.Http;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -72,13 +71,5 @@ public class BraneVanTests : SceneTest
 		Assert.False(View<DisconnectionView>().gameObject.activeSelf);
 		Assert.False(WebManager.instance.isLoggedIn);
 		Assert.Equal("", PlayerPrefs.GetString(WebManager.instance.displayNameKey));
-	}
-
-	private static JSONNode ServerUser(string user)
-	{
-		using(HttpClient client = new HttpClient())
-		{
-			return JSONNode.Parse(client.GetStringAsync("http://127.0.0.1:" + BraneVan.Server.port + "/users/" + user).Result);
-		}
 	}
 }

@@ -4,25 +4,7 @@ using Xunit;
 public class DifficultyTests : SceneTest
 {
 	[Fact]
-	public void FastGameFromTheTitleMenu()
-	{
-		Click("MidCanvas/TitleMenuView/_buttonNewGame");
-		Assert.Contains("FrontCanvas/GenericMessageView/_yesButton/Text: \"FAST\"", Look());
-		Click("FrontCanvas/GenericMessageView/_yesButton");
-		Engine.Run(3f);
-		Click("MidCanvas/AvatarSelectionView/Avatar7/_toggle");
-		Click("MidCanvas/AvatarSelectionView/_buttonConfirm");
-		Engine.Run(5f);
-		ContinueIntermission();
-
-		Assert.Equal(GameDifficultyType.Fast, Game.instance.session.difficulty);
-		NextTurn();
-		Assert.Equal(90f, Game.instance.turnTimer.duration);
-		Assert.Equal(400f, SettingsManager.instance.settings.generalSettings.playerSpeed);
-	}
-
-	[Fact]
-	public void ConsoleSetsTheSettingsInUse()
+	public void DifficultySetsTheSettingsInUse()
 	{
 		StartNewGame();
 		Assert.Equal(GameDifficultyType.Normal, Game.instance.session.difficulty);

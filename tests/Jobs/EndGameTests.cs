@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -19,7 +18,7 @@ public class EndGameTests : SceneTest
 	public void EndOfGame()
 	{
 		Assert.Contains("Login success!", Input("login alice secret"));
-		int completed = CompletedGames().Length;
+		int completed = ServerUser("alice")["completedGames"].Count;
 		StartNewGame();
 		Assert.Contains("Ending game...", Input("endgame true"));
 		Assert.Contains(End + "_speechBubble/_content: \"" + Farewell("Addresses_FarewellWarGoodAgendaGood") + "\"", Look());
@@ -32,7 +31,7 @@ public class EndGameTests : SceneTest
 		Assert.Contains(End + "_warResolutionBonus/textPoints: \"1000\"", look);
 		Assert.Contains(End + "_textImpactPoints: \"4500\"", look);
 		Assert.Contains("_sidebarPrefab/_approval/text: \"100%\"", look);
-		Assert.Equal(new int[] { 4500 }, CompletedGames().Skip(completed));
+		Assert.Equal(new int[] { 4500 }, ServerUser("alice")["completedGames"].AsArray.Select(x => x.AsInt).ToArray().Skip(completed));
 		Assert.False(SaveManager.instance.hasSave);
 
 		Click(End + "_buttonCertificate");
@@ -139,18 +138,6 @@ public class EndGameTests : SceneTest
 	private static string Farewell(string key)
 	{
 		return Game.instance.GetString(key);
-	}
-
-	// The points of alice's completed games as the server holds them.
-	private static int[] CompletedGames()
-	{
-		string config = Resources.Load<TextAsset>("WebConfig").text;
-		string url = SimpleJSON.JSONNode.Parse(config)["url"].Value;
-		using(HttpClient client = new HttpClient())
-		{
-			SimpleJSON.JSONNode user = SimpleJSON.JSONNode.Parse(client.GetStringAsync(url.TrimEnd('/') + "/users/alice").Result);
-			return user["completedGames"].AsArray.Select(x => x.AsInt).ToArray();
-		}
 	}
 
 	#endregion

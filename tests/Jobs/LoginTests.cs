@@ -20,6 +20,16 @@ public class LoginTests : SceneTest, IDisposable
 	}
 
 	[Fact]
+	public void StartWithServerEndsOnLoginView()
+	{
+		Assert.True(WebManager.instance.isConnected);
+		Assert.True(View<LoginView>().gameObject.activeSelf);
+		Assert.False(View<TitleMenuView>().gameObject.activeSelf);
+		Assert.False(View<LoadingView>().gameObject.activeSelf);
+		Assert.Contains(MOBILE + "buttonLogin [button]", Look());
+	}
+
+	[Fact]
 	public void SignInToBraneVan()
 	{
 		SignIn("alice", "secret");

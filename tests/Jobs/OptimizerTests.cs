@@ -23,7 +23,7 @@ public class OptimizerTests : SceneTest
 	public void DisabledUpToItsDeviceType()
 	{
 		Assert.False(Place<DisableIfDeviceType>("{ \"_deviceType\": \"High\" }").activeSelf);
-		Assert.True(Place<DisableIfDeviceType>("{ \"_deviceType\": \"Medium\" }").activeSelf);
+		Assert.True(Place<DisableIfDeviceType>("{ \"_deviceType\": \"Low\" }").activeSelf);
 	}
 
 	// An object of the HUD carrying the component with its inspector values, as a prefab would place it.

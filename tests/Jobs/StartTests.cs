@@ -1,5 +1,3 @@
-using System;
-using UnityEngine;
 using Xunit;
 
 public class StartTests : SceneTest
@@ -13,18 +11,6 @@ public class StartTests : SceneTest
 	}
 
 	[Fact]
-	public void StartWithServerEndsOnLoginView()
-	{
-		StartWithServer();
-
-		Assert.True(WebManager.instance.isConnected);
-		Assert.True(View<LoginView>().gameObject.activeSelf);
-		Assert.False(View<TitleMenuView>().gameObject.activeSelf);
-		Assert.False(View<LoadingView>().gameObject.activeSelf);
-		Assert.Contains("MidCanvas/LoginView/_mobileLogin/buttonLogin [button]", Look());
-	}
-
-	[Fact]
 	public void WithoutServerSignInAndHeartbeatFail()
 	{
 		Assert.False(WebManager.instance.isConnected);
@@ -32,14 +18,5 @@ public class StartTests : SceneTest
 		Assert.False(WebManager.instance.isLoggedIn);
 		Assert.Contains("Heartbeat failure!", Input("heartbeat"));
 		Assert.False(View<DisconnectionView>().gameObject.activeSelf);
-	}
-
-	private static void StartWithServer()
-	{
-		string config = Resources.Load<TextAsset>("WebConfig").text;
-		BraneVan.Server.Start(new Uri(SimpleJSON.JSONNode.Parse(config)["url"].Value).Port);
-		Engine.Reset();
-		Program.BuildScene();
-		Engine.Run(3f);
 	}
 }

@@ -18,19 +18,7 @@ public class MessageManager : MonoBehaviour
 
 	#endregion
 
-	#region Singleton Logic
-
-	// Singleton instance.
-	public static MessageManager instance { get; private set; }
-
-	#endregion
-
 	#region Hooks
-
-	private void Awake()
-	{
-		instance = this;
-	}
 
 	private void Start()
 	{
@@ -40,11 +28,8 @@ public class MessageManager : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		if(Game.instance != null)
-		{
-			Game.instance.session.onApprovalRatingChanged -= HandleApprovalRatingChanged;
-			Game.instance.onTurnStarted -= HandleTurnStarted;
-		}
+		Game.instance.session.onApprovalRatingChanged -= HandleApprovalRatingChanged;
+		Game.instance.onTurnStarted -= HandleTurnStarted;
 	}
 
 	#endregion

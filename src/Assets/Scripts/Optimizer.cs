@@ -13,7 +13,6 @@ public class Optimizer : MonoBehaviour
 	public enum DeviceType
 	{
 		Low,
-		Medium,
 		High
 	}
 
@@ -42,23 +41,18 @@ public class Optimizer : MonoBehaviour
 	// that from the string. The '/' at the end of the path is optional.
 	[SerializeField]
 	[Tooltip("Path to top-level SD folder.")]
-	private string _sdPath = "SD/";
+	private string _sdPath;
 
 	// The path to all HD  textures. DO NOT add 'Assets/Resources' to the path. This component will remove
 	// that from the string. The '/' at the end of the path is optional.
 	[Tooltip("Path to top-level HD older.")]
 	[SerializeField]
-	private string _hdPath = "HD/";
+	private string _hdPath;
 
 	// The minimum amount of memory the device is required to have to use HD textures.
 	[SerializeField]
 	[Tooltip("The minimum amount of memory the device is required to have to use HD textures.")]
 	private int _hdMemorySize = 768;
-
-	// The amount of memory at or under which the device is a low-end device.
-	[SerializeField]
-	[Tooltip("The amount of memory at or under which the device is a low-end device.")]
-	private int _lowMemorySize = 512;
 
 	#endregion
 
@@ -121,21 +115,10 @@ public class Optimizer : MonoBehaviour
 
 	#region Public functions
 
-	// Decides the device type: high-end when HD textures are used, else low-end or medium by memory.
+	// Decides the device type: high-end when HD textures are used, else low-end.
 	public void Optimize()
 	{
-		if(isHD)
-		{
-			deviceType = DeviceType.High;
-		}
-		else if(SystemInfo.systemMemorySize <= _lowMemorySize)
-		{
-			deviceType = DeviceType.Low;
-		}
-		else
-		{
-			deviceType = DeviceType.Medium;
-		}
+		deviceType = isHD ? DeviceType.High : DeviceType.Low;
 
 		Debug.Log("[Optimizer] Device type: " + deviceType);
 	}

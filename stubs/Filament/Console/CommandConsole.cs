@@ -1,7 +1,5 @@
 // Stands in for Filament.Console's CommandConsole: the developer console; typed lines run commands and answers print to stdout.
 using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Text;
 using UnityEngine;
 
@@ -10,7 +8,6 @@ namespace Filament.Console
 	public class CommandConsole : MonoBehaviour
 	{
 		private CommandSet _commands;
-		private readonly List<string> _messages = new List<string>();
 
 		public CommandSet commands
 		{
@@ -19,16 +16,10 @@ namespace Filament.Console
 				if (_commands == null)
 				{
 					_commands = new CommandSet();
-					_commands.SetCommand("help", "help {command}: Lists every command, or shows the help of one.", CommandHelp);
+					_commands.SetCommand("help", "help: Lists every command.", CommandHelp);
 				}
 				return _commands;
 			}
-		}
-
-		// Stand-in only: every answer and message printed, oldest first.
-		public ReadOnlyCollection<string> messages
-		{
-			get { return _messages.AsReadOnly(); }
 		}
 
 		#region Console
@@ -70,7 +61,6 @@ namespace Filament.Console
 
 		public void AddMessage(string message)
 		{
-			_messages.Add(message);
 			System.Console.WriteLine(message);
 		}
 
@@ -80,12 +70,6 @@ namespace Filament.Console
 
 		private string CommandHelp(string[] args)
 		{
-			if (args.Length > 0)
-			{
-				string help = commands.GetHelp(args[0]);
-				return help ?? "Unknown command: " + args[0] + ".";
-			}
-
 			StringBuilder builder = new StringBuilder();
 			foreach (string name in commands.names)
 			{

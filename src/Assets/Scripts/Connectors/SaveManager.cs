@@ -84,7 +84,7 @@ public class SaveManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Loads the stored session; fails when there is none or it can't be read.
+	/// Loads the stored session; fails when there is none.
 	/// </summary>
 	public void LoadGame(Action onSuccess, Action onFailure)
 	{
@@ -192,17 +192,7 @@ public class SaveManager : MonoBehaviour
 			return;
 		}
 
-		try
-		{
-			Game.instance.session.Load(data);
-		}
-		catch (Exception e)
-		{
-			Debug.LogError("[SaveManager] The save can't be read: " + e.Message);
-			Call(onFailure);
-			return;
-		}
-
+		Game.instance.session.Load(data);
 		Call(onSuccess);
 	}
 

@@ -39,8 +39,7 @@ public class WebManager : MonoBehaviour
 	// The session of the signed-in user; null when nobody is.
 	private string _token;
 
-	// The stats as the server holds them, and those set since the last commit.
-	private Dictionary<string, string> _stats;
+	// The stats set since the last commit.
 	private Dictionary<string, string> _pendingStats;
 
 	#endregion
@@ -71,7 +70,6 @@ public class WebManager : MonoBehaviour
 	{
 		instance = this;
 
-		_stats = new Dictionary<string, string>();
 		_pendingStats = new Dictionary<string, string>();
 		saveData = string.Empty;
 	}
@@ -93,29 +91,9 @@ public class WebManager : MonoBehaviour
 			return;
 		}
 
-		JSONNode json;
-		try
-		{
-			json = JSONNode.Parse(config.text);
-		}
-		catch (Exception e)
-		{
-			Debug.LogError("[WebManager] " + CONFIG_PATH + " is not JSON: " + e.Message);
-			Call(onFailure);
-			return;
-		}
-
-		string url = json.AsObject == null ? string.Empty : json["url"].Value;
-		float heartbeatInterval = json.AsObject == null ? 0f : json["heartbeatInterval"].AsFloat;
-		if (string.IsNullOrEmpty(url) || heartbeatInterval <= 0f)
-		{
-			Debug.LogError("[WebManager] " + CONFIG_PATH + " needs a url and a heartbeatInterval above 0!");
-			Call(onFailure);
-			return;
-		}
-
-		_url = url.EndsWith("/") ? url : url + "/";
-		_heartbeatInterval = heartbeatInterval;
+		JSONNode json = JSONNode.Parse(config.text);
+		_url = json["url"].Value;
+		_heartbeatInterval = json["heartbeatInterval"].AsFloat;
 		Debug.Log("[WebManager] braneVan at " + _url + ", heartbeat every " + _heartbeatInterval + " s");
 		Call(onSuccess);
 	}
@@ -165,7 +143,7 @@ public class WebManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Registers the game's stats for the signed-in user and takes the values the server holds.
+	/// Registers the game's stats for the signed-in user.
 	/// </summary>
 	public void RegisterStats(Action onSuccess, Action onFailure)
 	{
@@ -177,13 +155,6 @@ public class WebManager : MonoBehaviour
 	/// </summary>
 	public void SetStat(string name, string value)
 	{
-		string held;
-		if (_stats.TryGetValue(name, out held) && held == value)
-		{
-			_pendingStats.Remove(name);
-			return;
-		}
-
 		_pendingStats[name] = value;
 	}
 
@@ -278,13 +249,6 @@ public class WebManager : MonoBehaviour
 
 	private IEnumerator Connect_CR(Action onSuccess, Action onFailure)
 	{
-		if (!HasConfig("connect"))
-		{
-			isConnected = false;
-			Call(onFailure);
-			yield break;
-		}
-
 		WWW www = new WWW(_url + "status");
 		yield return www;
 
@@ -322,12 +286,6 @@ public class WebManager : MonoBehaviour
 
 	private IEnumerator Login_CR(string user, string pass, Action onSuccess, Action onFailure)
 	{
-		if (!HasConfig("login"))
-		{
-			Call(onFailure);
-			yield break;
-		}
-
 		WWWForm form = new WWWForm();
 		form.AddField("user", user);
 		form.AddField("pass", pass);
@@ -364,12 +322,6 @@ public class WebManager : MonoBehaviour
 	/// </summary>
 	private IEnumerator Request_CR(string request, WWWForm form, Action<JSONNode> onAnswer, Action onSuccess, Action onFailure)
 	{
-		if (!HasConfig(request))
-		{
-			Call(onFailure);
-			yield break;
-		}
-
 		if (!isConnected)
 		{
 			Debug.LogWarning("[WebManager] " + request + ": not connected!");
@@ -414,17 +366,7 @@ public class WebManager : MonoBehaviour
 			return null;
 		}
 
-		JSONNode json;
-		try
-		{
-			json = JSONNode.Parse(www.text);
-		}
-		catch (Exception e)
-		{
-			Debug.LogWarning("[WebManager] " + request + ": the answer is not JSON: " + e.Message);
-			return null;
-		}
-
+		JSONNode json = JSONNode.Parse(www.text);
 		if (json.AsObject == null || !json["ok"].AsBool)
 		{
 			Debug.LogWarning("[WebManager] " + request + " refused: " + www.text);
@@ -432,17 +374,6 @@ public class WebManager : MonoBehaviour
 		}
 
 		return json;
-	}
-
-	private bool HasConfig(string request)
-	{
-		if (_url == null)
-		{
-			Debug.LogWarning("[WebManager] " + request + ": no web config loaded!");
-			return false;
-		}
-
-		return true;
 	}
 
 	#endregion
@@ -460,11 +391,7 @@ public class WebManager : MonoBehaviour
 
 		if (isLoggedIn)
 		{
-			DisconnectionView view = ViewManager.instance.GetView<DisconnectionView>();
-			if (view != null)
-			{
-				view.Show(HandleDisconnectionRetry, null, "RETRY CONNECTION", "LOGOUT");
-			}
+			ViewManager.instance.GetView<DisconnectionView>().Show(HandleDisconnectionRetry, null, "RETRY CONNECTION", "LOGOUT");
 		}
 
 		Call(onFailure);
@@ -493,21 +420,13 @@ public class WebManager : MonoBehaviour
 
 	private void HandleStatsRegistered(JSONNode json)
 	{
-		_stats.Clear();
-		foreach (JSONNode stat in json["stats"].AsArray)
-		{
-			_stats[stat["name"].Value] = stat["value"].Value;
-		}
-
-		Debug.Log("[WebManager] Stats registered, " + _stats.Count + " held by the server.");
+		Debug.Log("[WebManager] Stats registered, " + json["stats"].Count + " held by the server.");
 	}
 
 	private void HandleStatsCommitted(Dictionary<string, string> committed)
 	{
 		foreach (KeyValuePair<string, string> stat in committed)
 		{
-			_stats[stat.Key] = stat.Value;
-
 			string pending;
 			if (_pendingStats.TryGetValue(stat.Key, out pending) && pending == stat.Value)
 			{
@@ -543,7 +462,6 @@ public class WebManager : MonoBehaviour
 		_token = token;
 		isLoggedIn = true;
 		isVerified = json["verified"].AsBool;
-		_stats.Clear();
 		_pendingStats.Clear();
 		saveData = string.Empty;
 
@@ -567,7 +485,6 @@ public class WebManager : MonoBehaviour
 		_token = null;
 		isLoggedIn = false;
 		isVerified = false;
-		_stats.Clear();
 		_pendingStats.Clear();
 		saveData = string.Empty;
 	}

@@ -44,39 +44,20 @@ public class ViewManager : MonoBehaviour
 	public void LoadViews<T>(Action onComplete, string canvas, params T[] types)
 	{
 		Transform parent = transform.Find(canvas);
-		if(parent == null)
-		{
-			Debug.LogError("Unable to find canvas '" + canvas + "'!", gameObject);
-			parent = transform;
-		}
-
 		List<BaseView> loaded = new List<BaseView>();
 		foreach(T item in types)
 		{
 			Type type = item as Type;
-			if(type == null || _views.ContainsKey(type))
+			if(_views.ContainsKey(type))
 			{
 				continue;
 			}
 
 			GameObject prefab = Resources.Load<GameObject>(PREFAB_FOLDER + type.Name);
-			if(prefab == null)
-			{
-				Debug.LogError("Unable to find view prefab '" + PREFAB_FOLDER + type.Name + "'!", gameObject);
-				continue;
-			}
-
 			GameObject viewObject = Instantiate(prefab, parent, false);
 			viewObject.name = type.Name;
 
 			BaseView view = viewObject.GetComponent(type) as BaseView;
-			if(view == null)
-			{
-				Debug.LogError("View prefab '" + type.Name + "' has no " + type.Name + "!", gameObject);
-				Destroy(viewObject);
-				continue;
-			}
-
 			_views[type] = view;
 			loaded.Add(view);
 		}
@@ -138,10 +119,7 @@ public class ViewManager : MonoBehaviour
 
 		foreach(BaseView view in views)
 		{
-			if(view != null)
-			{
-				view.gameObject.SetActive(false);
-			}
+			view.gameObject.SetActive(false);
 		}
 
 		if(onComplete != null)

@@ -16,11 +16,6 @@ public class PlayLawSound : StateMachineBehaviour
 
 	public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 	{
-		if(string.IsNullOrEmpty(soundName))
-		{
-			return;
-		}
-
 		Game.instance.PlaySFX(soundName);
 	}
 

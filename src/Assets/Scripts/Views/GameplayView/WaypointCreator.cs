@@ -11,7 +11,7 @@ public class WaypointCreator : MonoBehaviour
 	[SerializeField]
 	private int _id;
 
-	// The waypoints the player can walk to from this one (both ways).
+	// The waypoints the player can walk to from this one (each also names this one).
 	[SerializeField]
 	private WaypointCreator[] _connections;
 

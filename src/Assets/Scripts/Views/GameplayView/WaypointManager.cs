@@ -15,7 +15,8 @@ public class WaypointManager
 
 	#region Constructors
 
-	// Makes a waypoint for each WaypointCreator directly under the container, joined as they name.
+	// Makes a waypoint for each WaypointCreator directly under the container, joined as they name
+	// (the map names each connection at both its ends).
 	public WaypointManager(Transform container)
 	{
 		_waypoints = new List<Waypoint>();
@@ -25,11 +26,6 @@ public class WaypointManager
 		foreach(Transform child in container)
 		{
 			WaypointCreator creator = child.GetComponent<WaypointCreator>();
-			if(creator == null)
-			{
-				continue;
-			}
-
 			Waypoint waypoint = new Waypoint(creator.id, creator.name, creator.transform.position);
 			_waypoints.Add(waypoint);
 			_creators[waypoint] = creator;
@@ -38,29 +34,9 @@ public class WaypointManager
 
 		foreach(Waypoint waypoint in _waypoints)
 		{
-			WaypointCreator[] connections = _creators[waypoint].connections;
-			if(connections == null)
+			foreach(WaypointCreator connection in _creators[waypoint].connections)
 			{
-				continue;
-			}
-
-			foreach(WaypointCreator connection in connections)
-			{
-				Waypoint other;
-				if(connection == null || !byCreator.TryGetValue(connection, out other) || other == waypoint)
-				{
-					continue;
-				}
-
-				if(!waypoint.neighbours.Contains(other))
-				{
-					waypoint.neighbours.Add(other);
-				}
-
-				if(!other.neighbours.Contains(waypoint))
-				{
-					other.neighbours.Add(waypoint);
-				}
+				waypoint.neighbours.Add(byCreator[connection]);
 			}
 		}
 	}
@@ -84,22 +60,13 @@ public class WaypointManager
 	{
 		foreach(Waypoint waypoint in _waypoints)
 		{
-			WaypointCreator creator = _creators[waypoint];
-			if(creator != null)
-			{
-				waypoint.position = creator.transform.position;
-			}
+			waypoint.position = _creators[waypoint].transform.position;
 		}
 	}
 
 	// Returns the shortest path by distance from start to end, both included, or null when there is none.
 	public List<Waypoint> FindPath(Waypoint start, Waypoint end)
 	{
-		if(start == null || end == null)
-		{
-			return null;
-		}
-
 		Dictionary<Waypoint, float> distances = new Dictionary<Waypoint, float>();
 		Dictionary<Waypoint, Waypoint> previous = new Dictionary<Waypoint, Waypoint>();
 		List<Waypoint> open = new List<Waypoint>();

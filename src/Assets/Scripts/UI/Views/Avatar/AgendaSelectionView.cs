@@ -79,11 +79,6 @@ public class AgendaSelectionView : BaseView
 
 	private void HandleAgendaClick(AgendaToggleControl control)
 	{
-		if (!gameObject.activeInHierarchy)
-		{
-			return;
-		}
-
 		foreach (AgendaToggleControl agendaToggle in _agendaToggles)
 		{
 			if (agendaToggle != control)
@@ -106,11 +101,6 @@ public class AgendaSelectionView : BaseView
 
 	private void HandleConfirmClick()
 	{
-		if (_selectedAgenda == null)
-		{
-			return;
-		}
-
 		IssueContent issue = _issues[_agendaToggles.IndexOf(_selectedAgenda)];
 		Game.instance.session.issue = issue.type;
 
