@@ -6,8 +6,7 @@ public class HelpTests : YearTest
 	[Fact]
 	public void HelpScreensFromTheHud()
 	{
-		ToFirstYearMessage();
-		CloseAide();
+		IntoFirstYear();
 		Click("MidCanvas/HudView/_buttonHelp");
 		string look = Look();
 		Assert.Contains("HelpView/_textHeader: \"Your Term\"", look);
@@ -32,8 +31,7 @@ public class HelpTests : YearTest
 	[Fact]
 	public void HelpPausesTheClockAndPagesWithinItsGroup()
 	{
-		ToFirstYearMessage();
-		CloseAide();
+		IntoFirstYear();
 
 		// a running clock stops for help and runs again after it
 		Click("MidCanvas/HudView/_buttonHelp");

@@ -8,8 +8,7 @@ public class MapTests : YearTest
 	[Fact]
 	public void WalkTheMapIntoABuildingAndOut()
 	{
-		ToFirstYearMessage();
-		CloseAide();
+		IntoFirstYear();
 		GameplayView gameplay = View<GameplayView>();
 		List<string> walked = new List<string>();
 		gameplay.player.onCurrentWaypointChanged += waypoint => walked.Add(waypoint.name);
