@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -52,7 +51,11 @@ public class SaveTests : SceneTest, IDisposable
 		Assert.Equal(saved, session.currentTurn + " " + session.currentTaskId + " " + string.Join(",", session.playerTasks));
 		Assert.Equal(7, (int)session.avatar);
 		string look = Look();
-		Assert.Equal(session.playerTasks.Count, Regex.Matches(look, "_taskQueueControl/_queueTaskPrefab[#0-9]*/_headerText").Count);
+		TaskQueueControl queue = UnityEngine.Object.FindObjectsOfType<TaskQueueControl>()[0];
+		for(int i = 0; i < session.playerTasks.Count; i++)
+		{
+			Assert.Equal(i, queue.GetSlot(session.playerTasks[i]));
+		}
 		Assert.Contains("_currentTaskControl/_buttonFull [button]", look);
 	}
 

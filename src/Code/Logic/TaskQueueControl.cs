@@ -186,11 +186,6 @@ public class TaskQueueControl : MonoBehaviour
 
 			queuedTask.SetSlot(0);
         }
-
-		foreach (QueuedTaskControl queuedTask in _taskPool)
-		{
-			queuedTask.gameObject.SetActive(false);
-		}
     }
 
 	public void Remove( string taskId, bool sort = true )
