@@ -22,6 +22,10 @@ public class HelpTests : YearTest
 		Assert.Contains("HelpView/_textHeader: \"White House\"", Look());
 		Click("MidCanvas/HelpView/_buildings/topics[2]/toggle");
 		Assert.Contains("HelpView/_textContent: \"Military tasks and defense laws go here.\"", Look());
+		Click("MidCanvas/HelpView/_gameplay/toggle");
+		Assert.Contains("HelpView/_textHeader: \"Your Term\"", Look());
+		Click("MidCanvas/HelpView/_buildings/toggle");
+		Assert.Contains("HelpView/_textHeader: \"White House\"", Look());
 
 		Click("MidCanvas/HelpView/_buttonBack");
 		Assert.False(View<HelpView>().gameObject.activeSelf);

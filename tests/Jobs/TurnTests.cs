@@ -77,4 +77,21 @@ public class TurnTests : YearTest
 		Assert.Equal(12, Game.instance.session.waypointID);
 		Assert.Contains("DelegationView/_content/header: \"Airport\"", Look());
 	}
+
+	// An unfinished current task expires with the year and is charged to the war once, as a queued one is.
+	[Fact]
+	public void ExpiredCurrentTaskChargedToTheWarOnce()
+	{
+		ToFirstYearMessage();
+		CloseAide();
+		Input("startwar true");
+		Input("setwarmeter 50");
+		Input("queuetask Military01");
+		Input("queuetask Diplomacy02");
+		Assert.Equal("Military01", Game.instance.session.currentTaskId);
+		Input("endturn");
+		Click("MidCanvas/AideView/_speechBubble/_dismissButton");
+		Engine.Run(5f);
+		Assert.Contains("Progress to end of war diplomacy: 40/100", Input("printwarinfo"));
+	}
 }

@@ -929,6 +929,7 @@ public class Game : MonoBehaviour
 		// handle war progress from timeouts
 		for(int i = 0; i < _expiredTasks.Count; i++)
 		{
+			if(_expiredTasks[i] == session.currentTaskId) continue;
 			BaseTaskState task = session.GetTask(_expiredTasks[i]);
 			if(task.type == TaskType.Military)
 			{
