@@ -1,4 +1,5 @@
-// Stands in for Filament.Audio's SoundManager: a plain audio device that keeps channel volumes and which sounds play.
+// Stands in for Filament.Audio's SoundManager: a plain audio device that keeps channel volumes and which sounds play,
+// and prints each sound it starts and each channel volume change (once a frame a channel).
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -12,6 +13,8 @@ namespace Filament.Audio
 		private const int FREQUENCY = 44100;
 
 		private static readonly Dictionary<SoundChannel, float> _volumes = new Dictionary<SoundChannel, float>();
+		// The volume last printed for each channel, rounded to two places.
+		private static readonly Dictionary<SoundChannel, float> _printed = new Dictionary<SoundChannel, float>();
 		private static readonly List<Sound> _sounds = new List<Sound>();
 		private static readonly List<SoundInterface> _played = new List<SoundInterface>();
 		private static readonly List<string> _loaded = new List<string>();
@@ -98,6 +101,7 @@ namespace Filament.Audio
 			_sounds.Add(sound);
 			SoundInterface result = new SoundInterface(sound);
 			_played.Add(result);
+			System.Console.WriteLine("[SoundManager] play " + channel + " \"" + name + "\"" + (loop ? " loop" : ""));
 			return result;
 		}
 
@@ -114,6 +118,14 @@ namespace Filament.Audio
 
 		private static void HandleFrame()
 		{
+			foreach (KeyValuePair<SoundChannel, float> pair in _volumes)
+			{
+				float volume = (float)Math.Round(pair.Value, 2);
+				if (volume == (_printed.ContainsKey(pair.Key) ? _printed[pair.Key] : 1f))
+					continue;
+				_printed[pair.Key] = volume;
+				System.Console.WriteLine("[SoundManager] volume " + pair.Key + " " + volume.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
+			}
 			foreach (Sound sound in _sounds.ToArray())
 			{
 				if (!sound.isPlaying || sound.isPaused)
@@ -131,6 +143,7 @@ namespace Filament.Audio
 		private static void HandleReset()
 		{
 			_volumes.Clear();
+			_printed.Clear();
 			_sounds.Clear();
 			_played.Clear();
 			_loaded.Clear();
