@@ -13,6 +13,7 @@ public static class Program
 	#region Constants
 
 	public const string PREFS_FILE = "prefs.json";
+	public const string RALDERA_FILE = "raldera.json";
 
 	private static readonly string[] CANVASES = new string[] { "FrontCanvas", "MidCanvas", "BackCanvas" };
 
@@ -31,6 +32,7 @@ public static class Program
 	{
 		PlayerPrefs.filePath = PREFS_FILE;
 		Page.ralderaEnabled = Environment.GetEnvironmentVariable("RALDERA") == "1";
+		Page.saveFile = RALDERA_FILE;
 		BuildScene();
 		Engine.Run(3f);
 

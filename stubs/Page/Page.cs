@@ -1,7 +1,9 @@
 // Stands in for the hosting web page behind Application.ExternalCall: prints each call and answers Raldera and screenshot calls.
+// Raldera keeps the player's save, in a file where the host names one.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Text;
 using UnityEngine;
 
@@ -20,6 +22,7 @@ public static class Page
 	private static readonly List<KeyValuePair<int, Action>> _answers = new List<KeyValuePair<int, Action>>();
 	private static bool _signedIn;
 	private static string _save = EMPTY_SAVE;
+	private static string _saveFile;
 	private static byte[] _lastImage;
 
 	static Page()
@@ -29,6 +32,19 @@ public static class Page
 	}
 
 	#region Stand-in state
+
+	// Where the host names one, the file Raldera keeps the player's save in: read when named, written on each save
+	// (a host setting: a reset leaves it as it is).
+	public static string saveFile
+	{
+		get { return _saveFile; }
+		set
+		{
+			_saveFile = value;
+			if (_saveFile != null && File.Exists(_saveFile))
+				_save = File.ReadAllText(_saveFile);
+		}
+	}
 
 	// Stand-in only: every line printed for a call, oldest first.
 	public static ReadOnlyCollection<string> calls
@@ -92,6 +108,8 @@ public static class Page
 			case "save":
 			case "newGame":
 				_save = arg;
+				if (_saveFile != null)
+					File.WriteAllText(_saveFile, _save);
 				Answer(() => SendTo(RALDERA_OBJECT, name + "_Success", null));
 				break;
 			default:
