@@ -38,7 +38,7 @@ public class AideTests : SceneTest
 		Engine.Run(1f);
 		Assert.False(View<AideView>().gameObject.activeSelf);
 		Assert.Equal(new[] { "Military01" }, session.playerTasks);
-		Assert.Contains("_taskQueueControl/_queueTaskPrefab/_headerText: \"MILITARY\"", Look());
+		Assert.Contains("_taskQueueControl/QueuedTaskControl/_headerText: \"MILITARY\"", Look());
 
 		Assert.Contains("War ended!", Input("endwar"));
 		Assert.Empty(session.playerTasks);

@@ -74,7 +74,7 @@ public class DelegationTests : SceneTest
 		Engine.Run(2f);
 
 		// the diplomacy swapped in from the queue is not taken at a bill department
-		Click(Queue + "_queueTaskPrefab/_button");
+		Click(Queue + "QueuedTaskControl/_button");
 		Engine.Run(2f);
 		look = Look();
 		Assert.Contains(Desk + "_content/greetings: \"Sorry, we only handle laws here.\"", look);

@@ -66,7 +66,7 @@ public class EndGameTests : SceneTest
 	[InlineData(35, "Aide_SoLongBad")]
 	public void FarewellAtTheCapitol(int approval, string soLong)
 	{
-		Click("MidCanvas/LoginView/_mobileLogin/buttonNoThanks");
+		Click("MidCanvas/LoginView/_mobileLogin/state1/buttonNoThanks");
 		StartNewGame();
 		DismissAide();
 		Click("BackCanvas/GameplayView/_buildings/capitol/_pointerListeners");
@@ -104,7 +104,7 @@ public class EndGameTests : SceneTest
 	[InlineData(20f, 0f, 3, 500, 0, 0, 1000, "Addresses_FarewellWarGoodAgendaBad", "WAR RESOLVED QUICKLY")]
 	public void PointsAndFarewell(float approval, float agenda, int warEndTurn, int approvalPoints, int agendaPoints, int bonusPoints, int warPoints, string farewell, string warLabel)
 	{
-		Click("MidCanvas/LoginView/_mobileLogin/buttonNoThanks");
+		Click("MidCanvas/LoginView/_mobileLogin/state1/buttonNoThanks");
 		StartNewGame();
 		GameSession session = Game.instance.session;
 		session.SetApproval(approval, false);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 public class LoginTests : SceneTest, IDisposable
@@ -26,7 +27,7 @@ public class LoginTests : SceneTest, IDisposable
 		Assert.True(View<LoginView>().gameObject.activeSelf);
 		Assert.False(View<TitleMenuView>().gameObject.activeSelf);
 		Assert.False(View<LoadingView>().gameObject.activeSelf);
-		Assert.Contains(MOBILE + "buttonLogin [button]", Look());
+		Assert.Contains(MOBILE + "state1/buttonLogin [button]", Look());
 	}
 
 	[Fact]
@@ -46,6 +47,7 @@ public class LoginTests : SceneTest, IDisposable
 		Assert.Contains(MOBILE + "state2/errorMessage: \"Wrong user name or password.\"", Look());
 		Assert.False(WebManager.instance.isLoggedIn);
 
+		Click(MOBILE + "state2/buttonCancel");
 		SignIn("bob", "secret");
 		Assert.Contains(MOBILE + "state2/unverifiedMessage: \"Please verify your braneVan account by email first.\"", Look());
 		Assert.DoesNotContain("errorMessage", Look());
@@ -59,12 +61,14 @@ public class LoginTests : SceneTest, IDisposable
 	[Fact]
 	public void DesktopLinksAndNoThanks()
 	{
-		Click("MidCanvas/LoginView/_desktopLogin/buttonLogin");
-		Click("MidCanvas/LoginView/_desktopLogin/buttonRegister");
+		// LoginView.Show hides the desktop links (the mobile build); their actions are pressed as the buttons would.
+		Assert.DoesNotContain("_desktopLogin", Look());
+		View<LoginView>().transform.Find("_desktopLogin/container/buttonLogin").GetComponent<Button>().onClick.Invoke();
+		View<LoginView>().transform.Find("_desktopLogin/container/buttonRegister").GetComponent<Button>().onClick.Invoke();
 		Assert.Contains("goToLogin \"\"", Page.calls);
 		Assert.Contains("goToRegister \"\"", Page.calls);
 
-		Click(MOBILE + "buttonNoThanks");
+		Click(MOBILE + "state1/buttonNoThanks");
 		Assert.True(View<TitleMenuView>().gameObject.activeSelf);
 		Assert.False(View<LoginView>().gameObject.activeSelf);
 		Assert.False(WebManager.instance.isLoggedIn);
@@ -94,9 +98,9 @@ public class LoginTests : SceneTest, IDisposable
 
 	private static void SignIn(string user, string pass)
 	{
-		Click(MOBILE + "buttonLogin");
-		Assert.True(EventSystem.Type(MOBILE + "userField", user));
-		Assert.True(EventSystem.Type(MOBILE + "passField", pass));
-		Click(MOBILE + "buttonContinue");
+		Click(MOBILE + "state1/buttonLogin");
+		Assert.True(EventSystem.Type(MOBILE + "state2/userField", user));
+		Assert.True(EventSystem.Type(MOBILE + "state2/passField", pass));
+		Click(MOBILE + "state2/buttonContinue");
 	}
 }

@@ -16,9 +16,9 @@ public class QueueTests : SceneTest
 		Input("quickstart");
 		string look = Look();
 		Assert.Contains(Current + "_papers/papersMount/diplomacyPrefab/_dignitaryName: \"Ana Berg\"", look);
-		Assert.Contains(Queue + "_queueTaskPrefab#3/_headerText: \"BILL\"", look);
+		Assert.Contains(Queue + "QueuedTaskControl#3/_headerText: \"BILL\"", look);
 
-		Click(Queue + "_queueTaskPrefab#3/_button");
+		Click(Queue + "QueuedTaskControl#3/_button");
 		Engine.Run(2f);
 		Assert.Equal("BillKids01", session.currentTaskId);
 		Assert.Equal(new[] { "Diplomacy01", "Military01", "Diplomacy02" }, session.playerTasks);
@@ -30,7 +30,7 @@ public class QueueTests : SceneTest
 		Assert.Equal(CurrentTaskControl.State.FullPreview, View<HudView>().currentTaskControl.state);
 		Assert.False(Game.instance.turnTimer.active);
 		float time = Game.instance.turnTimer.time;
-		Click(Queue + "_queueTaskPrefab/_button");
+		Click(Queue + "QueuedTaskControl/_button");
 		Engine.Run(3f);
 		Assert.Equal(time, Game.instance.turnTimer.time);
 		Assert.Equal("BillKids01", session.currentTaskId);

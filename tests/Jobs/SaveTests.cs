@@ -113,7 +113,7 @@ public class SaveTests : SceneTest, IDisposable
 	{
 		if(store != "braneVan")
 		{
-			Click("MidCanvas/LoginView/_mobileLogin/buttonNoThanks");
+			Click("MidCanvas/LoginView/_mobileLogin/state1/buttonNoThanks");
 		}
 		else if(View<GenericMessageView>().gameObject.activeSelf)
 		{

@@ -14,7 +14,7 @@ public class TitleMenuTests : SceneTest
 	[Fact]
 	public void TitleMenuNewGameWithDifficulty()
 	{
-		Click("MidCanvas/LoginView/_mobileLogin/buttonNoThanks");
+		Click("MidCanvas/LoginView/_mobileLogin/state1/buttonNoThanks");
 		Click(TITLE + "_buttonNewGame");
 		Assert.Contains(MESSAGE + "_header: \"Choose a Difficulty\"", Look());
 
@@ -49,11 +49,11 @@ public class TitleMenuTests : SceneTest
 	[Fact]
 	public void SplashSkipsAndEaglePokes()
 	{
-		Assert.True(EventSystem.Click("MidCanvas/LoginView/_mobileLogin/buttonNoThanks"));
+		Assert.True(EventSystem.Click("MidCanvas/LoginView/_mobileLogin/state1/buttonNoThanks"));
 		Assert.True(Child("_branevanSplash").activeSelf);
 		Assert.False(Child("_animator").GetComponent<Animator>().GetBool("On"));
 
-		Assert.True(EventSystem.Click(TITLE + "_branevanSplashButton"));
+		Assert.True(EventSystem.Click(TITLE + "_branevanSplash/_branevanSplashButton"));
 		Assert.False(Child("_branevanSplash").activeSelf);
 		Assert.True(Child("_animator").GetComponent<Animator>().GetBool("On"));
 		Engine.Run(1f);
@@ -66,7 +66,7 @@ public class TitleMenuTests : SceneTest
 	[Fact]
 	public void CreditsScrollAndComeBack()
 	{
-		Click("MidCanvas/LoginView/_mobileLogin/buttonNoThanks");
+		Click("MidCanvas/LoginView/_mobileLogin/state1/buttonNoThanks");
 		Click(TITLE + "_buttonCredits");
 		Assert.False(View<TitleMenuView>().gameObject.activeSelf);
 		Assert.Contains("MidCanvas/CreditsView/Scroller/Content: \"EXECUTIVE COMMAND", Look());

@@ -1,5 +1,7 @@
 // Stands in for Unity's UnityEngine.EventSystems.EventSystem: the terminal's mouse (click, type) and screen (look).
+// What an animator keeps off the screen (Animator.Hide) is neither shown nor clickable.
 using System;
+using System.Collections.Generic;
 using System.Text;
 using UnityEngine.UI;
 
@@ -45,9 +47,10 @@ namespace UnityEngine.EventSystems
 			return true;
 		}
 
-		// The active object at a path as look prints it: "name#n" is the n-th active child of that name, "name" the first.
+		// The shown object at a path as look prints it: "name#n" is the n-th shown child of that name, "name" the first.
 		private static GameObject Find(string path)
 		{
+			HashSet<GameObject> hidden = Animator.HiddenObjects();
 			string[] parts = path.Split('/');
 			GameObject current = GameObject.FindActive(parts[0]);
 			for (int i = 1; i < parts.Length && (object)current != null; i++)
@@ -62,7 +65,7 @@ namespace UnityEngine.EventSystems
 				GameObject next = null;
 				foreach (Transform child in current.transform)
 				{
-					if (child.gameObject.name == name && child.gameObject.activeInHierarchy && --number == 0)
+					if (child.gameObject.name == name && IsShown(child.gameObject, hidden) && --number == 0)
 					{
 						next = child.gameObject;
 						break;
@@ -116,6 +119,11 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
+		private static bool IsShown(GameObject gameObject, HashSet<GameObject> hidden)
+		{
+			return gameObject.activeInHierarchy && !hidden.Contains(gameObject);
+		}
+
 		private static bool IsLive(IEventSystemHandler handler)
 		{
 			Behaviour behaviour = handler as Behaviour;
@@ -128,21 +136,23 @@ namespace UnityEngine.EventSystems
 
 		#region Screen
 
-		// One line per text, button and toggle on the screen, in hierarchy order, each starting with its path.
+		// One line per text, button, toggle, input field and object that takes pointer presses on the screen, in hierarchy
+		// order, each starting with its path.
 		public static string Look()
 		{
+			HashSet<GameObject> hidden = Animator.HiddenObjects();
 			StringBuilder screen = new StringBuilder();
 			foreach (Canvas canvas in Object.FindObjectsOfType<Canvas>())
 			{
 				if (!canvas.isActiveAndEnabled || IsInsideCanvas(canvas.transform.parent)) continue;
-				Look(canvas.gameObject, canvas.gameObject.name, screen);
+				Look(canvas.gameObject, canvas.gameObject.name, screen, hidden);
 			}
 			return screen.ToString();
 		}
 
-		private static void Look(GameObject gameObject, string path, StringBuilder screen)
+		private static void Look(GameObject gameObject, string path, StringBuilder screen, HashSet<GameObject> hidden)
 		{
-			if (!gameObject.activeInHierarchy) return;
+			if (!IsShown(gameObject, hidden)) return;
 
 			foreach (Component component in gameObject.GetComponents<Component>())
 			{
@@ -155,9 +165,11 @@ namespace UnityEngine.EventSystems
 				{
 					screen.Append(path).Append(": \"").Append(OneLine(text.text)).Append("\"\n");
 				}
-				else if (field != null && field.isActiveAndEnabled && !string.IsNullOrEmpty(field.text))
+				else if (field != null && field.isActiveAndEnabled && (field.interactable || !string.IsNullOrEmpty(field.text)))
 				{
-					screen.Append(path).Append(": \"").Append(OneLine(field.text)).Append("\"\n");
+					screen.Append(path);
+					if (!string.IsNullOrEmpty(field.text)) screen.Append(": \"").Append(OneLine(field.text)).Append('"');
+					screen.Append(field.interactable ? " [input]\n" : "\n");
 				}
 				else if (button != null && button.isActiveAndEnabled && button.interactable)
 				{
@@ -168,20 +180,35 @@ namespace UnityEngine.EventSystems
 					screen.Append(path).Append(toggle.isOn ? " [toggle on]\n" : " [toggle off]\n");
 				}
 			}
+			if (TakesPresses(gameObject))
+			{
+				screen.Append(path).Append(" [clickable]\n");
+			}
 
 			foreach (Transform child in gameObject.transform)
 			{
-				Look(child.gameObject, path + "/" + Name(child), screen);
+				Look(child.gameObject, path + "/" + Name(child, hidden), screen, hidden);
 			}
 		}
 
-		// The child's name, with "#n" when it is the n-th active child of that name (n > 1).
-		private static string Name(Transform child)
+		// An object without a button or toggle whose pointer handlers take a press.
+		private static bool TakesPresses(GameObject gameObject)
+		{
+			if (gameObject.GetComponent<Selectable>() != null) return false;
+			foreach (IEventSystemHandler handler in gameObject.GetComponents<IEventSystemHandler>())
+			{
+				if ((handler is IPointerDownHandler || handler is IPointerUpHandler) && IsLive(handler)) return true;
+			}
+			return false;
+		}
+
+		// The child's name, with "#n" when it is the n-th shown child of that name (n > 1).
+		private static string Name(Transform child, HashSet<GameObject> hidden)
 		{
 			int number = 0;
 			foreach (Transform sibling in child.parent)
 			{
-				if (sibling.gameObject.name == child.gameObject.name && sibling.gameObject.activeInHierarchy) number++;
+				if (sibling.gameObject.name == child.gameObject.name && IsShown(sibling.gameObject, hidden)) number++;
 				if (ReferenceEquals(sibling, child)) break;
 			}
 			return number > 1 ? child.gameObject.name + "#" + number : child.gameObject.name;

@@ -1,4 +1,5 @@
-// Stands in for Unity's UnityEngine.Animator: parameters, and animations that take no time.
+// Stands in for Unity's UnityEngine.Animator: parameters, and animations that take no time; view data names the objects
+// its animations take off the screen (hidden: neither on the screen nor clickable).
 using System;
 using System.Collections.Generic;
 
@@ -9,7 +10,18 @@ namespace UnityEngine
 		// Stand-in only: raised on the animator's next update after a change (StateListener fires its handlers).
 		public event Action onAnimated;
 
+		// Stand-in only: while the parameter has the value (a bool as 0 or 1), the animation keeps the object off the screen.
+		[Serializable]
+		public class Hide
+		{
+			public string parameter;
+			public int value;
+			public GameObject target;
+		}
+
 		public float speed = 1f;
+
+		[SerializeField] private Hide[] _hides = new Hide[0];
 
 		private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
 		private readonly Dictionary<string, int> _integers = new Dictionary<string, int>();
@@ -31,9 +43,13 @@ namespace UnityEngine
 			_isInitialized = true;
 		}
 
+		// As Unity's (keepAnimatorStateOnDisable false): a disabled animator's parameters go back to their defaults.
 		private void OnDisable()
 		{
 			_isInitialized = false;
+			_bools.Clear();
+			_integers.Clear();
+			_triggers.Clear();
 		}
 
 		private void Update()
@@ -86,6 +102,26 @@ namespace UnityEngine
 		public void MarkChanged()
 		{
 			_changed = true;
+		}
+
+		#endregion
+
+		#region Screen
+
+		// Stand-in only: the objects that the active animators keep off the screen now.
+		internal static HashSet<GameObject> HiddenObjects()
+		{
+			HashSet<GameObject> hidden = new HashSet<GameObject>();
+			foreach (Animator animator in FindObjectsOfType<Animator>())
+			{
+				if (!animator.isActiveAndEnabled) continue;
+				foreach (Hide hide in animator._hides)
+				{
+					int value = animator._integers.ContainsKey(hide.parameter) ? animator.GetInteger(hide.parameter) : animator.GetBool(hide.parameter) ? 1 : 0;
+					if (value == hide.value && (object)hide.target != null) hidden.Add(hide.target);
+				}
+			}
+			return hidden;
 		}
 
 		#endregion
