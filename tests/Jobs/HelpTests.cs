@@ -18,13 +18,13 @@ public class HelpTests : YearTest
 		Click("MidCanvas/HelpView/_buttonNext");
 		Assert.Contains("HelpView/_textHeader: \"The Mailbox\"", Look());
 
-		Click("MidCanvas/HelpView/_buildings/toggle");
+		Click("MidCanvas/HelpView/_tabs/buildings");
 		Assert.Contains("HelpView/_textHeader: \"White House\"", Look());
 		Click("MidCanvas/HelpView/_buildings/topics[2]/toggle");
 		Assert.Contains("HelpView/_textContent: \"Military tasks and defense laws go here.\"", Look());
-		Click("MidCanvas/HelpView/_gameplay/toggle");
+		Click("MidCanvas/HelpView/_tabs/gameplay");
 		Assert.Contains("HelpView/_textHeader: \"Your Term\"", Look());
-		Click("MidCanvas/HelpView/_buildings/toggle");
+		Click("MidCanvas/HelpView/_tabs/buildings");
 		Assert.Contains("HelpView/_textHeader: \"White House\"", Look());
 
 		Click("MidCanvas/HelpView/_buttonBack");

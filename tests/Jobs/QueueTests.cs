@@ -70,11 +70,8 @@ public class QueueTests : SceneTest
 		Engine.Run(2f);
 		string look = Look();
 		Assert.Contains("MidCanvas/HudView/_clock/_yearText: \"YEAR 2\"", look);
-		TaskQueueControl queue = UnityEngine.Object.FindObjectsOfType<TaskQueueControl>()[0];
-		foreach(string id in new[] { "Diplomacy01", "Military01", "Diplomacy02" })
-		{
-			Assert.Equal(-1, queue.GetSlot(id));
-		}
+		Assert.DoesNotContain(Queue, look);
+		Assert.False(UnityEngine.EventSystems.EventSystem.Click(Queue + "QueuedTaskControl/_button"));
 	}
 
 	#region Steps

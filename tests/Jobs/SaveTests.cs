@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -56,7 +57,8 @@ public class SaveTests : SceneTest, IDisposable
 		{
 			Assert.Equal(i, queue.GetSlot(session.playerTasks[i]));
 		}
-		Assert.Contains("_currentTaskControl/_buttonFull [button]", look);
+		Assert.Contains("_currentTaskControl/_buttonPreview [button]", look);
+		Assert.Equal(session.playerTasks.Count, look.Split('\n').Count(x => x.Contains("QueuedTaskControl") && x.EndsWith("[button]")));
 	}
 
 	[Fact]

@@ -27,26 +27,20 @@ namespace UnityEngine
 		private readonly Dictionary<string, int> _integers = new Dictionary<string, int>();
 		private readonly HashSet<string> _triggers = new HashSet<string>();
 		private readonly Dictionary<Type, StateMachineBehaviour> _behaviours = new Dictionary<Type, StateMachineBehaviour>();
-		private bool _isInitialized;
 		private bool _changed;
 
 		#region Properties
 
-		public bool isInitialized { get { return _isInitialized; } }
+		// True once active in the scene, from the moment its object is (its own OnEnable may come later in the same activation).
+		public bool isInitialized { get { return enabled && gameObject.isLive; } }
 
 		#endregion
 
 		#region Hooks
 
-		private void OnEnable()
-		{
-			_isInitialized = true;
-		}
-
 		// As Unity's (keepAnimatorStateOnDisable false): a disabled animator's parameters go back to their defaults.
 		private void OnDisable()
 		{
-			_isInitialized = false;
 			_bools.Clear();
 			_integers.Clear();
 			_triggers.Clear();
