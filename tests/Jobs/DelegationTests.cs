@@ -17,6 +17,8 @@ public class DelegationTests : SceneTest
 		GameSession session = Game.instance.session;
 		Input("queuetask BillKids02");
 		Enter("education");
+		Assert.DoesNotContain(Desk + "_newspaper", Look());
+		Assert.DoesNotContain(Desk + "_delegationComplete", Look());
 		float approval = session.approvalRating;
 		Click(Desk + "_content/buttonDelegate");
 		Engine.Run(2f);

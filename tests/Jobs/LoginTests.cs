@@ -99,6 +99,7 @@ public class LoginTests : SceneTest, IDisposable
 	private static void SignIn(string user, string pass)
 	{
 		Click(MOBILE + "state1/buttonLogin");
+		Assert.Contains(MOBILE + "state2/userField [input]", Look());
 		Assert.True(EventSystem.Type(MOBILE + "state2/userField", user));
 		Assert.True(EventSystem.Type(MOBILE + "state2/passField", pass));
 		Click(MOBILE + "state2/buttonContinue");

@@ -66,9 +66,9 @@ public class MapTests : YearTest
 		Assert.Equal("WhiteHouse", gameplay.player.currentWaypoint.name);
 
 		// the first click opens the tooltip, the second walks there
-		Animator tooltip = gameplay.transform.Find("_buildings/capitol/Tooltip/_animator").GetComponent<Animator>();
+		Assert.DoesNotContain("capitol/Tooltip/_largeTooltipListeners", Look());
 		Click("BackCanvas/GameplayView/_buildings/capitol/Tooltip/_tooltipListeners");
-		Assert.True(tooltip.GetBool("Tooltip"));
+		Assert.Contains("BackCanvas/GameplayView/_buildings/capitol/Tooltip/_largeTooltipListeners [clickable]", Look());
 		Assert.False(gameplay.player.isMoving);
 		Click("BackCanvas/GameplayView/_buildings/capitol/Tooltip/_tooltipListeners");
 		Engine.Run(3f);
