@@ -18,6 +18,7 @@ public class EndGameTests : SceneTest
 	public void EndOfGame()
 	{
 		Assert.Contains("Login success!", Input("login alice secret"));
+		Input("clearsave");
 		int completed = ServerUser("alice")["completedGames"].Count;
 		StartNewGame();
 		Assert.Contains("Ending game...", Input("endgame true"));
