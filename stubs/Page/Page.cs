@@ -18,11 +18,13 @@ public static class Page
 	// True for a page that hosts Raldera (a host setting: a reset leaves it as it is).
 	public static bool ralderaEnabled;
 
+	// Where the host names one, the file Raldera keeps the player's save in (a host setting too).
+	public static string saveFile;
+
 	private static readonly List<string> _calls = new List<string>();
 	private static readonly List<KeyValuePair<int, Action>> _answers = new List<KeyValuePair<int, Action>>();
 	private static bool _signedIn;
 	private static string _save = EMPTY_SAVE;
-	private static string _saveFile;
 	private static byte[] _lastImage;
 
 	static Page()
@@ -32,19 +34,6 @@ public static class Page
 	}
 
 	#region Stand-in state
-
-	// Where the host names one, the file Raldera keeps the player's save in: read when named, written on each save
-	// (a host setting: a reset leaves it as it is).
-	public static string saveFile
-	{
-		get { return _saveFile; }
-		set
-		{
-			_saveFile = value;
-			if (_saveFile != null && File.Exists(_saveFile))
-				_save = File.ReadAllText(_saveFile);
-		}
-	}
 
 	// Stand-in only: every line printed for a call, oldest first.
 	public static ReadOnlyCollection<string> calls
@@ -102,14 +91,14 @@ public static class Page
 				Answer(() => SendTo(RALDERA_OBJECT, "Login_Success", null));
 				break;
 			case "getSaves":
-				string saved = _save;
+				string saved = saveFile != null && File.Exists(saveFile) ? File.ReadAllText(saveFile) : _save;
 				Answer(() => SendTo(RALDERA_OBJECT, "GetSaves_Success", saved));
 				break;
 			case "save":
 			case "newGame":
 				_save = arg;
-				if (_saveFile != null)
-					File.WriteAllText(_saveFile, _save);
+				if (saveFile != null)
+					File.WriteAllText(saveFile, _save);
 				Answer(() => SendTo(RALDERA_OBJECT, name + "_Success", null));
 				break;
 			default:

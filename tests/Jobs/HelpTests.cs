@@ -24,8 +24,7 @@ public class HelpTests : YearTest
 		Assert.Contains("HelpView/_textContent: \"Military tasks and defense laws go here.\"", Look());
 		Click("MidCanvas/HelpView/_tabs/gameplay");
 		Assert.Contains("HelpView/_textHeader: \"Your Term\"", Look());
-		Click("MidCanvas/HelpView/_tabs/buildings");
-		Assert.Contains("HelpView/_textHeader: \"White House\"", Look());
+		Assert.DoesNotContain("HelpView/_buildings/", Look());
 
 		Click("MidCanvas/HelpView/_buttonBack");
 		Assert.False(View<HelpView>().gameObject.activeSelf);

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 public class QueueTests : SceneTest
@@ -71,7 +72,7 @@ public class QueueTests : SceneTest
 		string look = Look();
 		Assert.Contains("MidCanvas/HudView/_clock/_yearText: \"YEAR 2\"", look);
 		Assert.DoesNotContain(Queue, look);
-		Assert.False(UnityEngine.EventSystems.EventSystem.Click(Queue + "QueuedTaskControl/_button"));
+		Assert.False(EventSystem.Click(Queue + "QueuedTaskControl/_button"));
 	}
 
 	#region Steps
