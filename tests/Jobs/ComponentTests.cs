@@ -23,6 +23,12 @@ public class ComponentTests : SceneTest
 		Click("MidCanvas/HideOverlay/_button");
 		Assert.False(View<OverlayView>().gameObject.activeSelf);
 		Assert.True(Game.instance.turnTimer.active);
+
+		// Paused before it was shown: hiding it leaves the game paused.
+		Game.instance.turnTimer.Stop();
+		Click("MidCanvas/ShowOverlay/_button");
+		Click("MidCanvas/HideOverlay/_button");
+		Assert.False(Game.instance.turnTimer.active);
 	}
 
 	[Fact]

@@ -37,6 +37,7 @@ public class Snapthought : MonoBehaviour
 		tex.Apply();
 
 		byte[] jpg = tex.EncodeToJPG();
+		Destroy(tex);
 		string jpgString = Convert.ToBase64String(jpg);
 		Application.ExternalCall("sendImage", jpgString);
 	}

@@ -78,8 +78,9 @@ public class GenericMessageView : BaseView
 
 		if (_onOkayClick != null)
 		{
-			_onOkayClick();
+			System.Action onOkayClick = _onOkayClick;
 			_onOkayClick = null;
+			onOkayClick();
 		}
 	}
 
@@ -89,8 +90,9 @@ public class GenericMessageView : BaseView
 
 		if (_onNoClick != null)
 		{
-			_onNoClick();
+			System.Action onNoClick = _onNoClick;
 			_onNoClick = null;
+			onNoClick();
 		}
 	}
 
@@ -100,8 +102,9 @@ public class GenericMessageView : BaseView
 
 		if (_onYesClick != null)
 		{
-			_onYesClick();
+			System.Action onYesClick = _onYesClick;
 			_onYesClick = null;
+			onYesClick();
 		}
 	}
 }

@@ -85,9 +85,9 @@ public class ConsoleCommands : MonoBehaviour
 
     void CommandCheevos_Request()
     {
-        _cheevosCount--;
         if (_cheevosCount > 0)
         {
+            _cheevosCount--;
             WebManager.instance.CompleteGame(9000, CommandCheevos_CompleteGame_Success, CommandCheevos_CompleteGame_Failure);
         }
     }

@@ -34,11 +34,15 @@ public class RalderaConnector : MonoBehaviour
 	bool SendRequest(string method, string arg = "", Action onSuccess = null, Action onFailure = null){
 		if(!isEnabled){
 			Debug.LogError("[RalderaConnector] Not connected or enabled!");
+			if (onFailure != null)
+				onFailure();
 			return false;
 		}
 
 		if(_requestInProgress){
 			Debug.LogError("[RalderaConnector] Multiple simutaneous requests not supported!!");
+			if (onFailure != null)
+				onFailure();
 			return false;
 		}
 
@@ -128,6 +132,8 @@ public class RalderaConnector : MonoBehaviour
 		if (!isLoggedIn)
 		{
 			Debug.LogError("Must be logged in!");
+			if (onFailure != null)
+				onFailure();
 			return;
 		}
 
@@ -151,6 +157,8 @@ public class RalderaConnector : MonoBehaviour
 		if (!isLoggedIn)
 		{
 			Debug.LogError("Must be logged in!");
+			if (onFailure != null)
+				onFailure();
 			return;
 		}
 
@@ -170,6 +178,8 @@ public class RalderaConnector : MonoBehaviour
 	public void NewGame(Action onSuccess = null, Action onFailure = null){
 		if(!isLoggedIn){
 			Debug.LogError("Must be logged in!");
+			if (onFailure != null)
+				onFailure();
 			return;
 		}
 			

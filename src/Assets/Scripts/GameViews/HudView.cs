@@ -240,36 +240,56 @@ public class HudView : BaseView
 
         // Views
         WhiteHouseView whiteHouseView = ViewManager.instance.GetView<WhiteHouseView>();
-        whiteHouseView.onShow -= HandleWhiteHouseShow;
-        whiteHouseView.onShow -= HandleEnterBuilding;
-        whiteHouseView.onHide -= HandleWhiteHouseHide;
-        whiteHouseView.onHide -= HandleExitBuilding;
+
+        if (whiteHouseView != null)
+        {
+            whiteHouseView.onShow -= HandleWhiteHouseShow;
+            whiteHouseView.onShow -= HandleEnterBuilding;
+            whiteHouseView.onHide -= HandleWhiteHouseHide;
+            whiteHouseView.onHide -= HandleExitBuilding;
+        }
 
         // Speech
         SpeechView speechView = ViewManager.instance.GetView<SpeechView>();
-        speechView.onShow -= HandleOnSpeechShow;
-        speechView.onHide -= HandleOnSpeechHide;
+
+        if (speechView != null)
+        {
+            speechView.onShow -= HandleOnSpeechShow;
+            speechView.onHide -= HandleOnSpeechHide;
+        }
 
         // Cutscene
         DiplomacyCutsceneView diplomacyCutscene = ViewManager.instance.GetView<DiplomacyCutsceneView>();
-        diplomacyCutscene.onShow -= HandleDiplomacyCutsceneShow;
-        diplomacyCutscene.onHide -= HandleDiplomacyCutsceneHide;
+
+        if (diplomacyCutscene != null)
+        {
+            diplomacyCutscene.onShow -= HandleDiplomacyCutsceneShow;
+            diplomacyCutscene.onHide -= HandleDiplomacyCutsceneHide;
+        }
 
         // Delegation
         DelegationView delegationView = ViewManager.instance.GetView<DelegationView>();
-        delegationView.onShow -= HandleDelegateViewShow;
-        delegationView.onShow -= HandleEnterBuilding;
-        delegationView.onHide -= HandleDelegateViewHide;
-        delegationView.onHide -= HandleExitBuilding;
-        delegationView.onDelegateTaskStart -= HandleDelegateTaskStart;
-        delegationView.onDelegateTaskEnd -= HandleDelegateTaskEnd;
-        delegationView.onDeployTroopsStart -= HandleDeployTroopsStart;
-        delegationView.onDeployTroopsEnd -= HandleDeployTroopsEnd;
+
+        if (delegationView != null)
+        {
+            delegationView.onShow -= HandleDelegateViewShow;
+            delegationView.onShow -= HandleEnterBuilding;
+            delegationView.onHide -= HandleDelegateViewHide;
+            delegationView.onHide -= HandleExitBuilding;
+            delegationView.onDelegateTaskStart -= HandleDelegateTaskStart;
+            delegationView.onDelegateTaskEnd -= HandleDelegateTaskEnd;
+            delegationView.onDeployTroopsStart -= HandleDeployTroopsStart;
+            delegationView.onDeployTroopsEnd -= HandleDeployTroopsEnd;
+        }
 
         // Military
         GameplayView gameplayView = ViewManager.instance.GetView<GameplayView>();
-        gameplayView.onZoomStart -= HandleZoomStart;
-        gameplayView.onZoomEnd -= HandeZoomEnd;
+
+        if (gameplayView != null)
+        {
+            gameplayView.onZoomStart -= HandleZoomStart;
+            gameplayView.onZoomEnd -= HandeZoomEnd;
+        }
 
         return true;
     }
@@ -592,6 +612,9 @@ public class HudView : BaseView
 
         _currentTaskControl.gameObject.SetActive(true);
 
+        _isSwappingTasks = false;
+        _currentTaskControl.canPreview = true;
+
         int index = _sidebar.taskQueueControl.GetSlot(taskId);
 
         if (index == -1)
@@ -604,9 +627,6 @@ public class HudView : BaseView
         _sidebar.taskQueueControl.ShowSlot(index);
 
         session.RemovePlayerTask(taskId);
-
-        _isSwappingTasks = false;
-        _currentTaskControl.canPreview = true;
 
         if (session.currentTaskId != null)
         {

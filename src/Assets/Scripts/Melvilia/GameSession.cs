@@ -770,6 +770,13 @@ public class GameSession
         var diplomacy = task as DiplomacyTaskContent;
         if (diplomacy.warState == WarState.War)
         {
+          // No peacetime diplomacy left to replace it with: the wartime one goes
+          if (diplomacies.Count == 0)
+          {
+            _mailboxQueue.RemoveAt(i--);
+            continue;
+          }
+
           int rand = UnityEngine.Random.Range(0, diplomacies.Count);
           _mailboxQueue[i] = diplomacies[rand].id;
           diplomacies.RemoveAt(rand);

@@ -44,9 +44,9 @@ public class AvatarFrontControl : MonoBehaviour
     {
         _avatar = avatar;
         
-        foreach (Transform t in _headMount)
+        for (int i = _headMount.childCount - 1; i >= 0; i--)
         {
-            DestroyImmediate(t.gameObject);
+            DestroyImmediate(_headMount.GetChild(i).gameObject);
         }
         
         GameObject newHead = Util.Mount(_headPrefabs[(int)avatar].gameObject, _headMount);

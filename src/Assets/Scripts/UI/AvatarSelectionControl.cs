@@ -45,9 +45,9 @@ public class AvatarSelectionControl : MonoBehaviour
     
     private void Awake()
     {
-        foreach (Transform t in _avatarMount)
+        for (int i = _avatarMount.childCount - 1; i >= 0; i--)
         {
-            DestroyImmediate(t.gameObject);
+            DestroyImmediate(_avatarMount.GetChild(i).gameObject);
         }
         
         _avatarFrontControl = Util.Mount<AvatarFrontControl>(_avatarPrefab, _avatarMount);

@@ -40,7 +40,7 @@ public class BuildingFlashControl : MonoBehaviour
         {
             _buildingImage.color = Color.Lerp(fromColor, toColor, t);
             yield return null;
-            t += interval * Time.fixedDeltaTime;
+            t += interval * Time.deltaTime;
         }
         
         StartCoroutine(FadeColor(toColor, fromColor));

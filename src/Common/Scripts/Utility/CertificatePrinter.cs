@@ -50,7 +50,10 @@ public class CertificatePrinter : MonoBehaviour
 
         _camera.gameObject.SetActive(false);
         _canvas.gameObject.SetActive(false);
+        _camera.targetTexture = null;
+        Destroy(renderTexture);
         string encoded = Convert.ToBase64String(texture.EncodeToPNG());
+        Destroy(texture);
         Application.ExternalCall("printImage", encoded);
 
     }

@@ -254,10 +254,10 @@ public class GameplayView : BaseView
 		if (waypointManager != null)
 			waypointManager.UpdatePositions();
 
+		isUnZooming = false;
+
 		if (_zoomComplete != null)
 			_zoomComplete();
-
-		isUnZooming = false;
 	}
 
 	public void ZoomTo(Vector3 position, System.Action onComplete = null)
@@ -281,10 +281,10 @@ public class GameplayView : BaseView
 
 	public void ZoomTo_Complete()
 	{
+		isZoomingTo = false;
+
 		if (_zoomComplete != null)
 			_zoomComplete();
-
-		isZoomingTo = false;
 	}
 
 	private IEnumerator Zoom(Vector3 position, float zoom, AnimationCurve zoomCurve, AnimationCurve panCurve, System.Action onComplete)

@@ -131,6 +131,7 @@ public class PaperSwapControl : MonoBehaviour
     private void GotoLocation_Complete(StateListener listener)
     {
         listener.onStateEnd -= GotoLocation_Complete;
+        _currentLocation = _toLocation;
         _isBusy = false;
     }
 

@@ -79,10 +79,10 @@ public class PlayerControl : MonoBehaviour {
 
     private void Start() {
         _maleAvatar.SetFacing(_startFacing);
-        _maleAvatar.gameObject.SetActive(false);
+        _maleAvatar.gameObject.SetActive(_maleAvatar == avatar);
 
         _femaleAvatar.SetFacing(_startFacing);
-        _femaleAvatar.gameObject.SetActive(false);
+        _femaleAvatar.gameObject.SetActive(_femaleAvatar == avatar);
     }
 
     private void OnEnable() {
@@ -158,7 +158,7 @@ public class PlayerControl : MonoBehaviour {
 
     private void UpdateFacing() {
         float angle = Quaternion.FromToRotation(Vector3.right, _path[_pathIndex].position - (Vector2)transform.position).eulerAngles.z;
-        if (angle > 0f && angle <= 90f) {
+        if (angle >= 0f && angle <= 90f) {
             avatar.SetFacing(AvatarControl.Facing.BackRight);
         }
         else if (angle > 180f && angle <= 270f) {
@@ -204,6 +204,11 @@ public class PlayerControl : MonoBehaviour {
             // Allow the player to redirect...
             var pathOnCurrent = manager.FindPath(currentWaypoint, waypoint);
             var pathOnNext = manager.FindPath(_path[_pathIndex], waypoint);
+
+            if (pathOnCurrent == null || pathOnNext == null) {
+                Debug.LogError("Unable to find path to waypoint " + waypoint.name + "!");
+                return;
+            }
 
             // Figure out which path will be shortest
             if (GetPathLength(pathOnCurrent) < GetPathLength(pathOnNext)) {

@@ -17,7 +17,8 @@ public class ShowViewButton : MonoBehaviour {
     [SerializeField] private Mode _mode;
 #pragma warning restore 0649
 
-    private bool _wasPaused;
+    // Shared, so a Hide-mode button knows whether the game was paused before its Show-mode button paused it.
+    private static bool _wasPaused;
 
     private void Reset() {
         if (_button == null) {

@@ -150,7 +150,7 @@ public class TitleMenuView : BaseView
 	private IEnumerator HandleResumeClick_CR()
 	{
 		_animator.SetBool("On", false);
-		Game.instance.PlaySFX("title_screen_enter");
+		Game.instance.PlaySFX("title_screen_exit");
 		yield return new WaitForSeconds(1);
 		ViewManager.instance.GetView<LoadingView>().Show();
 		yield return new WaitForSeconds(1);

@@ -57,7 +57,8 @@ public class SpeechView : BaseView {
 
         List<SpeechState> speeches = session.speeches.Cast<SpeechState>().Where(x => !x.isCompleted && x.issue == session.issue).ToList();
 
-        if (speeches.Count < SettingsManager.instance.settings.generalSettings.numCongressOptions * 2) {
+        int numOptions = SettingsManager.instance.settings.generalSettings.numCongressOptions;
+        if (speeches.Count < numOptions * 2 || !HasSpeeches(speeches, SpeechContent.Type.Problem, numOptions - numOptions/2) || !HasSpeeches(speeches, SpeechContent.Type.Solution, numOptions/2)) {
             speeches = session.speeches.Cast<SpeechState>().Where(x => x.issue == session.issue).ToList();
             speeches.ForEach( x => x.isCompleted = false );
         }
@@ -94,6 +95,12 @@ public class SpeechView : BaseView {
 
 
         return true;
+    }
+
+    // True when the speeches hold a wrong and a correct option of the type for each of its rounds.
+    private bool HasSpeeches (List<SpeechState> speeches, SpeechContent.Type type, int rounds) {
+        List<SpeechContent> contents = speeches.Select( x => ContentManager.instance.GetSpeech(x.id) ).Where( x => x.type == type ).ToList();
+        return contents.Count( x => x.answer == SpeechContent.Answer.Wrong ) >= rounds && contents.Count( x => x.answer == SpeechContent.Answer.Correct ) >= rounds;
     }
 
     private void HandleOnCongressHide (BaseView view) {
@@ -174,6 +181,11 @@ public class SpeechView : BaseView {
     }
 
     private void HandleOnOptionClick (int option) {
+        // The options are only filled once the message before them is continued
+        if (_messageCallback != null) {
+            return;
+        }
+
         StartCoroutine( HandleOnOptionClick_CR(option) );
     }
 

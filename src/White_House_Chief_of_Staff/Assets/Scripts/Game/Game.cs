@@ -66,6 +66,8 @@ public class Game : MonoBehaviour
 	private SoundInterface? _currentMusic;
 	private List<string> _expiredTasks;
 	private float _lastMusicVolume;
+	private bool _isMusicDucked;
+	private Coroutine _crFadeMusic;
 	private List<Graphic> _disabledGraphics = new List<Graphic>();
 	private List<ParticleSystem> _disabledParticles = new List<ParticleSystem>();
 	private bool _hasDisabledGraphics = false;
@@ -111,7 +113,7 @@ public class Game : MonoBehaviour
 	{
 		AideView aideView = ViewManager.instance.GetView<AideView>();
 		
-		if(aideView.queuedMessageCount > 0)
+		if(saveGame && aideView.queuedMessageCount > 0)
 		{
 			aideView.onHide += HandleAideViewHide;
 		}
@@ -312,7 +314,11 @@ public class Game : MonoBehaviour
 	// methods for audio
 	public SoundInterface PlayStinger(string sfx)
 	{
-		_lastMusicVolume = SoundManager.GetVolume(SoundChannel.BG);
+		if(!_isMusicDucked)
+		{
+			_lastMusicVolume = SoundManager.GetVolume(SoundChannel.BG);
+			_isMusicDucked = true;
+		}
 		SetMusicVolume(0.1f, 0.1f);
 		
 		SoundInterface intf = SoundManager.PlaySFX(sfx);
@@ -322,6 +328,7 @@ public class Game : MonoBehaviour
 	
 	private void HandleStringerComplete()
 	{
+		_isMusicDucked = false;
 		SetMusicVolume(_lastMusicVolume, 1);
 	}
 	
@@ -346,7 +353,12 @@ public class Game : MonoBehaviour
 		// if no change in music volume, just return
 		if (SoundManager.GetVolume(SoundChannel.BG) == volume) return;
 		
-		StartCoroutine(FadeMusicVolume(volume, duration));
+		if (_crFadeMusic != null)
+		{
+			StopCoroutine(_crFadeMusic);
+		}
+		
+		_crFadeMusic = StartCoroutine(FadeMusicVolume(volume, duration));
 	}
 	
 	private IEnumerator FadeMusicVolume(float targetVolume, float duration)

@@ -130,6 +130,7 @@ public class DelegationView : BaseView
 	}
 
 	private BaseTaskState _task;
+	private string _peaceTreatyTaskId;
 	private DepartmentType _department;
 	private bool[] _secrets;
 	private bool _canSave;
@@ -631,6 +632,7 @@ public class DelegationView : BaseView
 			_secrets[2] = false;
 			if(content.endWar)
 			{
+				_peaceTreatyTaskId = _task.id;
 				Game.instance.turnTimer.onStart += HandleShowPeaceTreaty;
 			}
 		}
@@ -641,6 +643,7 @@ public class DelegationView : BaseView
 			DiplomacyTaskContent content = ContentManager.instance.GetTask(_task.id) as DiplomacyTaskContent;
 			if(content.endWar)
 			{
+				_peaceTreatyTaskId = _task.id;
 				Game.instance.turnTimer.onStart += HandleShowPeaceTreaty;
 			}
 		}
@@ -654,7 +657,7 @@ public class DelegationView : BaseView
 	private void HandleShowPeaceTreaty(Timer timer)
 	{
 		Game.instance.turnTimer.onStart -= HandleShowPeaceTreaty;
-		Game.instance.EndWar(_task.id);
+		Game.instance.EndWar(_peaceTreatyTaskId);
 	}
 
 	private void HandleDontGetInvolvedClick()

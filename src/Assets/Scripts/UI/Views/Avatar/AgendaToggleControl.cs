@@ -59,6 +59,7 @@ public class AgendaToggleControl : MonoBehaviour
 		
 		_pointerListeners.onEnter += HandlePointerEnter;
 		_pointerListeners.onExit += HandlePointerExit;
+		_pointerListeners.onDown += HandlePointerDown;
 		_pointerListeners.onUp += HandlePointerUp;
 	}
 	

@@ -23,7 +23,7 @@ public class AvatarSelectionView : BaseView
 		{
 			int index = i;
 			_avatarControls[i].toggle.onValueChanged.AddListener(
-				(bool value) => HandleCanidateClick(_avatarControls[index]));
+				(bool value) => { if (value) HandleCanidateClick(_avatarControls[index]); });
 		}
 		_buttonConfirm.onClick.AddListener(HandleConfirmClick);
 	}
