@@ -69,6 +69,7 @@ public static class Program
 		content.helpFile = Resources.Load<TextAsset>("Data/Help");
 
 		SettingsManager settings = Add<SettingsManager>();
+		// AddComponent gave each Settings field a placeholder child named after it (_normal, _hard), as the prefab would.
 		JsonUtility.FromJsonOverwrite(Load("Settings/Normal"), settings.transform.Find("_normal").GetComponent<Settings>());
 		JsonUtility.FromJsonOverwrite(Load("Settings/Fast"), settings.transform.Find("_hard").GetComponent<Settings>());
 

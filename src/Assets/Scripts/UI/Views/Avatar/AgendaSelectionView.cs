@@ -60,6 +60,7 @@ public class AgendaSelectionView : BaseView
 			return false;
 		}
 
+		// Making a toggle interactable also clears its selected state.
 		foreach (AgendaToggleControl agendaToggle in _agendaToggles)
 		{
 			agendaToggle.interactable = true;
