@@ -231,8 +231,8 @@ public class ContentManager : MonoBehaviour
 				node["dignitaryName"].InnerText,
 				node["dignitaryLocation"].InnerText,
 				node["warState"].InnerText.ParseEnum<WarState>(),
-				node["endWar"].InnerText == "Yes" ? true : false,
-				node["presidentOnly"].InnerText == "Yes" ? true : false,
+				node["endWar"].InnerText == "Yes",
+				node["presidentOnly"].InnerText == "Yes",
 				new NewspaperContent(
 					node["successHeadline"].InnerText,
 					node["successSubheader"].InnerText
@@ -251,20 +251,20 @@ public class ContentManager : MonoBehaviour
 
 		foreach (XmlNode node in root) 
 		{
-			var array = new List<MilitaryTaskContent.ArmedForce>();
+			var armedForces = new List<MilitaryTaskContent.ArmedForce>();
 			for (int i = 1; i < 6; i++) 
 			{
 				string result = node["armedForce" + i].InnerText;
 				if (result != "None") 
 				{
-					array.Add(result.ParseEnum<MilitaryTaskContent.ArmedForce>());
+					armedForces.Add(result.ParseEnum<MilitaryTaskContent.ArmedForce>());
 				}
 			}
 
 			_tasks.Add(new MilitaryTaskContent(
 				node.Attributes["id"].Value,
 				node["description"].InnerText,
-				array,
+				armedForces,
 				int.Parse(node["warTurn"].InnerText),
 				new NewspaperContent(
 					node["successHeadline"].InnerText,
@@ -284,11 +284,11 @@ public class ContentManager : MonoBehaviour
 
 		foreach (XmlNode node in root) 
 		{
-			var array = new List<BillTaskContent.Policy>(node["policies"].ChildNodes.Count);
-			for (int i = 0; i < array.Capacity; i++) 
+			var policies = new List<BillTaskContent.Policy>(node["policies"].ChildNodes.Count);
+			for (int i = 0; i < policies.Capacity; i++) 
 			{
 				XmlNode innerNode = node["policies"].ChildNodes[i];
-				array.Add(new BillTaskContent.Policy(
+				policies.Add(new BillTaskContent.Policy(
 					innerNode.Attributes["id"].Value,
 					innerNode["text"].InnerText,
 					innerNode["type"].InnerText.ParseEnum<BillTaskContent.Policy.Type>()
@@ -300,7 +300,7 @@ public class ContentManager : MonoBehaviour
 				node["title"].InnerText,
 				node["issue"].InnerText.ParseEnum<IssueType>(),
 				node["department"].InnerText.ParseEnum<DepartmentType>(),
-				array
+				policies
 			));
 		}
 	}

@@ -79,8 +79,8 @@ public class Game : MonoBehaviour
 		
 		session = new GameSession();
 		turnTimer = new Utils.Timer(0, false, false);
-		turnTimer.onComplete += new System.Action<Utils.Timer>(HandleTurnTimer_Complete);
-		turnTimer.onUpdate += new System.Action<Utils.Timer>(HandleTurnTimer_Update);
+		turnTimer.onComplete += HandleTurnTimer_Complete;
+		turnTimer.onUpdate += HandleTurnTimer_Update;
 		
 		targetMusicVolume = 1f;
 		
@@ -322,11 +322,11 @@ public class Game : MonoBehaviour
 		SetMusicVolume(0.1f, 0.1f);
 		
 		SoundInterface intf = SoundManager.PlaySFX(sfx);
-		intf.AddOnCompletedAction(HandleStringerComplete);
+		intf.AddOnCompletedAction(HandleStingerComplete);
 		return intf;
 	}
 	
-	private void HandleStringerComplete()
+	private void HandleStingerComplete()
 	{
 		_isMusicDucked = false;
 		SetMusicVolume(_lastMusicVolume, 1);

@@ -639,9 +639,9 @@ public class GameSession
     if (task.type == TaskType.Military)
     {
       int count = 0;
-      foreach (var queuedTasksId in _playerTasks)
+      foreach (var queuedTaskId in _playerTasks)
       {
-        if (ContentManager.instance.GetTask(queuedTasksId).type == TaskType.Military)
+        if (ContentManager.instance.GetTask(queuedTaskId).type == TaskType.Military)
           count += 1;
       }
       if (currentTaskId != null &&
@@ -652,9 +652,9 @@ public class GameSession
     else
     {
       int count = 0;
-      foreach (var queuedTasksId in _playerTasks)
+      foreach (var queuedTaskId in _playerTasks)
       {
-        if (ContentManager.instance.GetTask(queuedTasksId).type != TaskType.Military)
+        if (ContentManager.instance.GetTask(queuedTaskId).type != TaskType.Military)
           count += 1;
       }
       if (currentTaskId != null &&

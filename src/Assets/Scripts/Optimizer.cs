@@ -97,8 +97,8 @@ public class Optimizer : MonoBehaviour
 		}
 
 		// Log the max texture size.
-		Debug.Log("[TextureDefinitionManager] Max Texture Size: " + SystemInfo.maxTextureSize);
-		Debug.Log("[TextureDefinitionManager] System Memory: " + SystemInfo.systemMemorySize);
+		Debug.Log("[Optimizer] Max Texture Size: " + SystemInfo.maxTextureSize);
+		Debug.Log("[Optimizer] System Memory: " + SystemInfo.systemMemorySize);
 		if(SystemInfo.systemMemorySize <= _hdMemorySize)
 		{
 			isHD = false;

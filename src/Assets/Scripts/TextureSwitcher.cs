@@ -46,7 +46,7 @@ public class TextureSwitcher : MonoBehaviour
 		// Error checking.
 		if(Optimizer.instance == null)
 		{
-			Debug.LogError("An object with the TextureDefinitionManager script must exist!", gameObject);
+			Debug.LogError("An object with the Optimizer script must exist!", gameObject);
 			return;
 		}
 		if(_spritePath == null || _spritePath.Length == 0)

@@ -431,16 +431,16 @@ public class ConsoleCommands : MonoBehaviour
 
 	string CommandStartWar(string[] args)
 	{
-		bool promptAide = false;
+		bool skipAidePrompt = false;
 		if(args.Length > 0)
 		{
-			if(!bool.TryParse(args[0], out promptAide))
+			if(!bool.TryParse(args[0], out skipAidePrompt))
 			{
 				return "Invalid parameter!";
 			}
 		}
 
-		if(promptAide)
+		if(skipAidePrompt)
 		{
 			Game.instance.session.warState = WarState.War;
 			Game.instance.session.warTurn = 1;

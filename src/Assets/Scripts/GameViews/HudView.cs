@@ -196,7 +196,7 @@ public class HudView : BaseView
         if (gameplayView != null)
         {
             gameplayView.onZoomStart += HandleZoomStart;
-            gameplayView.onZoomEnd += HandeZoomEnd;
+            gameplayView.onZoomEnd += HandleZoomEnd;
         }
 
         // Current tasks
@@ -288,7 +288,7 @@ public class HudView : BaseView
         if (gameplayView != null)
         {
             gameplayView.onZoomStart -= HandleZoomStart;
-            gameplayView.onZoomEnd -= HandeZoomEnd;
+            gameplayView.onZoomEnd -= HandleZoomEnd;
         }
 
         return true;
@@ -419,7 +419,7 @@ public class HudView : BaseView
         _buttonHelp.interactable = false;
     }
 
-    void HandeZoomEnd()
+    void HandleZoomEnd()
     {
         _currentTaskControl.canPreview = _canInteractWithTasks = true;
         _buttonHelp.interactable = true;

@@ -49,7 +49,7 @@ public class AvatarFrontControl : MonoBehaviour
             DestroyImmediate(_headMount.GetChild(i).gameObject);
         }
         
-        GameObject newHead = Util.Mount(_headPrefabs[(int)avatar].gameObject, _headMount);
+        GameObject newHead = Util.Mount(_headPrefabs[(int)avatar], _headMount);
         newHead.name = "HeadPrefab";
         
         // Handles case that OnEnable may not have been called (because we are disabled in prefab)

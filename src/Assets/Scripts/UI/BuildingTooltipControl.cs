@@ -71,7 +71,6 @@ public class BuildingTooltipControl : MonoBehaviour
         foreach (Image image in _tintImages)
         {
             float alpha = image.color.a;
-            newColor = image.color;
             newColor = available ? _availableColor : _unavailableColor;
             newColor.a = alpha;
             image.color = newColor;

@@ -55,7 +55,7 @@ public class CertificateControl : BaseView
         public int impactPoints;
         public DateTime date;
         public IssueType issue;
-        public bool acheivedAgenda;
+        public bool achievedAgenda;
         public int billsSignedCorrectly;
         public int billsSignedIncorrectly;
         public int linesVetoed;
@@ -112,7 +112,7 @@ public class CertificateControl : BaseView
         _textImpactPoints.text = content.impactPoints.ToString();
         _textDate.text = content.date.ToString("MM/dd/yyy hh:mmtt");
         _textIssue.text = ContentManager.instance.GetIssue(content.issue).name.ToUpper();
-        _textAgendaOutcome.text = content.acheivedAgenda ? "ACHIEVED" : "NOT ACHIEVED";
+        _textAgendaOutcome.text = content.achievedAgenda ? "ACHIEVED" : "NOT ACHIEVED";
         _textBillsSignedCorrectly.text = content.billsSignedCorrectly.ToString();
         _textBillsSignedIncorrectly.text = content.billsSignedIncorrectly.ToString();
         _textLinesVetoed.text = content.linesVetoed.ToString();

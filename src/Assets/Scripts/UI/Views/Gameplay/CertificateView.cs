@@ -58,7 +58,7 @@ public class CertificateView : BaseView
 		_content.date = DateTime.Now;
 		_content.issue = session.issue;
 		int numMegasigns = SettingsManager.instance.settings.generalSettings.maxAgendaSupport;
-		_content.acheivedAgenda = session.agendaSupport == numMegasigns;
+		_content.achievedAgenda = session.agendaSupport == numMegasigns;
 		_content.billsSignedCorrectly = session.billsSignedCorrectly;
 		_content.billsSignedIncorrectly = session.billsSignedIncorrectly;
 		_content.linesVetoed = session.badPoliciesVetoed;
