@@ -103,7 +103,7 @@ public class PrefabListSpawner : MonoBehaviour
 		{
 			foreach(GameObject prefab in prefabs)
 			{
-				GameObject instance = (GameObject)GameObject.Instantiate(prefab);
+				GameObject instance = GameObject.Instantiate(prefab);
 				instance.SetActive(!disableOnSpawn);
 
 				if(usePrefabNames) instance.name = prefab.name;

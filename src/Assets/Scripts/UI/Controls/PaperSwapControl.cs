@@ -79,7 +79,7 @@ public class PaperSwapControl : MonoBehaviour
 
     private void SetType(TaskLocation location)
     {
-        if ((int)location > 10)
+        if (location > TaskLocation.Hand)
         {
             _animator.SetInteger("Type", 2);
         }
@@ -99,7 +99,7 @@ public class PaperSwapControl : MonoBehaviour
         _isBusy = true;
         _toLocation = toLocation;
 
-        if (_animator.GetInteger("Position") > 10)
+        if (_animator.GetInteger("Position") > (int)TaskLocation.Hand)
         {
             _animator.SetBool("QueueToPreview", false);
         }

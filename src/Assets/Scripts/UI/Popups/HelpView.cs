@@ -57,20 +57,18 @@ public class HelpView : BaseView {
 		{
 			var t = topic;
 			topic.toggle.onValueChanged.AddListener(a=> { HandleTopicToggleClick(t); });
-			var bt = topic.textTopicHighlight;
 			text = ContentManager.instance.GetHelp(topic.id).title;
 			topic.textTopic.text = text;
-			bt.text = text;
+			topic.textTopicHighlight.text = text;
 		}
 
 		foreach (var topic in _buildings.topics)
 		{
 			var t = topic;
 			topic.toggle.onValueChanged.AddListener(a=> { HandleTopicToggleClick(t); });
-			var bt = topic.textTopicHighlight;
 			text = ContentManager.instance.GetHelp(topic.id).title;
 			topic.textTopic.text = text;
-			bt.text = text;
+			topic.textTopicHighlight.text = text;
 		}
 	}
 

@@ -35,7 +35,7 @@ public class DisconnectionView : BaseView {
     private bool _wasGameActive;
     private bool _delayComplete;
     private bool _heartbeatComplete;
-    private bool _hearbeatSuccess;
+    private bool _heartbeatSuccess;
     private bool _inGame;
     private Action _onSuccess;
     private Action _onFailure;
@@ -116,7 +116,7 @@ public class DisconnectionView : BaseView {
 
         _delayComplete = false;
         _heartbeatComplete = false;
-        _hearbeatSuccess = false;
+        _heartbeatSuccess = false;
 
         _buttonCancel.interactable = false;
         _buttonConfirm.interactable = false;
@@ -124,7 +124,7 @@ public class DisconnectionView : BaseView {
         if (_inGame) {
             StartCoroutine(Delay_CR());
 
-            WebManager.instance.Heartbeat(HeartBeat_Success, Heartbeat_Failure);
+            WebManager.instance.Heartbeat(Heartbeat_Success, Heartbeat_Failure);
         } else {
             Hide();
 
@@ -140,7 +140,7 @@ public class DisconnectionView : BaseView {
         _delayComplete = true;
 
         if (_heartbeatComplete) {
-            if (_hearbeatSuccess) {
+            if (_heartbeatSuccess) {
                 Connected();
             } else {
                 Failed();
@@ -148,9 +148,9 @@ public class DisconnectionView : BaseView {
         }
     }
 
-    void HeartBeat_Success() {
+    void Heartbeat_Success() {
         _heartbeatComplete = true;
-        _hearbeatSuccess = true;
+        _heartbeatSuccess = true;
 
         if (_delayComplete) {
             Connected();
@@ -159,7 +159,7 @@ public class DisconnectionView : BaseView {
 
     void Heartbeat_Failure() {
         _heartbeatComplete = true;
-        _hearbeatSuccess = false;
+        _heartbeatSuccess = false;
 
         if (_delayComplete) {
             Failed();

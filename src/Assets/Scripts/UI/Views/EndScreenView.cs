@@ -122,30 +122,30 @@ public class EndScreenView : BaseView {
         _warResolutionBonus.textPoints.text = "0";
         _textImpactPoints.text = "0";
 
-        string keys = "Addresses_Farewell";
+        string key = "Addresses_Farewell";
         if (session.warEndTurn == -1) {
-            keys += "WarBad";
+            key += "WarBad";
             _warResolutionBonus.textLabel.text = "WAR NOT RESOLVED";
         } else if (session.warEndTurn == 4) {
-            keys += "WarOk";
+            key += "WarOk";
             _warResolutionBonus.textLabel.text = "WAR RESOLVED SLOWLY";
         } else if (session.warEndTurn == 3) {
-            keys += "WarGood";
+            key += "WarGood";
             _warResolutionBonus.textLabel.text = "WAR RESOLVED QUICKLY";
         } else {
             Debug.LogError("Unsupported war end turn!");
         }
 
         if(session.agendaSupport == settings.generalSettings.maxAgendaSupport) {
-            keys += "AgendaGood";
+            key += "AgendaGood";
             _agendaSupport.textLabel.text = "AGENDA SUPPORTED";
         } else {
-            keys += "AgendaBad";
+            key += "AgendaBad";
             _agendaSupport.textLabel.text = "AGENDA NOT SUPPORTED";
         }
 
         _congressBackground.avatarFrontControl.Talk();
-        _speechBubble.ShowKeys(new string[] { keys }, HandleSpeechComplete);
+        _speechBubble.ShowKeys(new string[] { key }, HandleSpeechComplete);
         _applauseSfx = Game.instance.PlaySFX("congress_end_of_speech");
 
         WebManager.instance.CompleteGame(

@@ -304,8 +304,7 @@ public class GameplayView : BaseView
 
 		while (time < 1)
 		{
-			var clock = Time.time;
-			time = (clock - startTime) / duration;
+			time = (Time.time - startTime) / duration;
 
 			transform.localScale = scaleStart + (scaleDiff * zoomCurve.Evaluate(time));
 

@@ -240,7 +240,7 @@ public class TaskQueueControl : MonoBehaviour
             return;
         }
 
-        BaseTaskContent question = ContentManager.instance.GetTask(taskId);
+        BaseTaskContent content = ContentManager.instance.GetTask(taskId);
 		QueuedTaskControl queuedTask = _taskPool[0];
 		
 		_taskPool.Remove(queuedTask);
@@ -254,7 +254,7 @@ public class TaskQueueControl : MonoBehaviour
         
 		_taskQueue.Insert (index, queuedTask);
 
-		queuedTask.SetType (question);
+		queuedTask.SetType (content);
 
 		for (int i = 0; i < _taskQueue.Count; i++)
 		{

@@ -36,33 +36,30 @@ public class DiplomacyContentControl : MonoBehaviour
     {
         var stateTask = Game.instance.session.GetTask(content.id) as DiplomacyTaskState;
 
-        var content2 = content;
         var sett = SettingsManager.instance.settings.tasks;
 
-        if (content2.warState == WarState.War)
+        if (content.warState == WarState.War)
         {
             _header.text = sett.war.headerText;
 
-            foreach (var _coloredImage in _coloredImages)
+            foreach (var coloredImage in _coloredImages)
             {
-                var a = _coloredImage.color.a;
-                var col = _coloredImage.color;
-                col = sett.war.headerColor;
+                var a = coloredImage.color.a;
+                var col = sett.war.headerColor;
                 col.a = a;
-                _coloredImage.color = col;
+                coloredImage.color = col;
             }
         }
         else
         {
             _header.text = sett.peace.headerText;
 
-            foreach (var _coloredImage in _coloredImages)
+            foreach (var coloredImage in _coloredImages)
             {
-                var a = _coloredImage.color.a;
-                var col = _coloredImage.color;
-                col = sett.peace.headerColor;
+                var a = coloredImage.color.a;
+                var col = sett.peace.headerColor;
                 col.a = a;
-                _coloredImage.color = col;
+                coloredImage.color = col;
             }
         }
 

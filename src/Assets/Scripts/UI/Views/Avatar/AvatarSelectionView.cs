@@ -15,7 +15,7 @@ public class AvatarSelectionView : BaseView
 	[SerializeField]
 	private AvatarSelectionControl[] _avatarControls;
 	
-	private AvatarSelectionControl _selectedCanidate;
+	private AvatarSelectionControl _selectedCandidate;
 	
 	private void Awake()
 	{
@@ -23,7 +23,7 @@ public class AvatarSelectionView : BaseView
 		{
 			int index = i;
 			_avatarControls[i].toggle.onValueChanged.AddListener(
-				(bool value) => { if (value) HandleCanidateClick(_avatarControls[index]); });
+				(bool value) => { if (value) HandleCandidateClick(_avatarControls[index]); });
 		}
 		_buttonConfirm.onClick.AddListener(HandleConfirmClick);
 	}
@@ -46,23 +46,23 @@ public class AvatarSelectionView : BaseView
 		return true;
 	}
 	
-	private void HandleCanidateClick(AvatarSelectionControl control)
+	private void HandleCandidateClick(AvatarSelectionControl control)
 	{
 		if (gameObject.activeInHierarchy)
 		{
-			if (_selectedCanidate != null)
+			if (_selectedCandidate != null)
 			{
-				_selectedCanidate.avatarFrontControl.Bobble(false);
+				_selectedCandidate.avatarFrontControl.Bobble(false);
 			}
 			
-			_selectedCanidate = control;
+			_selectedCandidate = control;
 			_buttonConfirm.interactable = true;
 			
-			StartCoroutine(HandleCanidateClick_Delay(control));
+			StartCoroutine(HandleCandidateClick_Delay(control));
 		}
 	}
 	
-	private IEnumerator HandleCanidateClick_Delay(AvatarSelectionControl control)
+	private IEnumerator HandleCandidateClick_Delay(AvatarSelectionControl control)
 	{
 		control.avatarFrontControl.Bobble(true);
 		_animator.SetInteger("MarkerPosition", control.position);
@@ -75,8 +75,8 @@ public class AvatarSelectionView : BaseView
 	
 	private void HandleConfirmClick()
 	{
-		Game.instance.session.avatar = _selectedCanidate.avatar;
-		Game.instance.session.gender = _selectedCanidate.avatar < AvatarType.Avatar6 ? GenderType.Female : GenderType.Male;
+		Game.instance.session.avatar = _selectedCandidate.avatar;
+		Game.instance.session.gender = _selectedCandidate.avatar < AvatarType.Avatar6 ? GenderType.Female : GenderType.Male;
 		Game.instance.RandomizeSpeakerAndVp();
 
 		string[] nationIds = ContentManager.instance.GetWarNationIds();

@@ -83,8 +83,7 @@ public class CongressCutsceneView : BaseView
 			DestroyImmediate(child.gameObject);
 		}
 		
-		AvatarType vpAvatar = avatar;
-		Util.Mount(_isoHeads[(int)vpAvatar], _vpMount);
+		Util.Mount(_isoHeads[(int)avatar], _vpMount);
 	}
 	
 	private void SetHouseSpeakerAvatar(AvatarType avatar)
@@ -94,7 +93,6 @@ public class CongressCutsceneView : BaseView
 			DestroyImmediate(child.gameObject);
 		}
 		
-		AvatarType houseSpeakerAvatar = avatar;
-		Util.Mount(_isoHeads[(int)houseSpeakerAvatar], _houseSpeakerMount);
+		Util.Mount(_isoHeads[(int)avatar], _houseSpeakerMount);
 	}
 }

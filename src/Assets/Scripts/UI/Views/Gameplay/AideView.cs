@@ -128,10 +128,7 @@ public class AideView : BaseView
 		timer.onStop += HandleTurnTimerStop;
 		timer.onStart += HandleTurnTimerStart;
 		
-		ViewManager viewManager = ViewManager.instance;
-		GameplayView gameplayView = viewManager.GetView<GameplayView>();
-		PlayerControl player = gameplayView.player;
-		player.onDestinationSet += HandlePlayerDestinationSet;
+		ViewManager.instance.GetView<GameplayView>().player.onDestinationSet += HandlePlayerDestinationSet;
 	}
 
 	public bool Show(BaseMessage message)
@@ -227,9 +224,7 @@ public class AideView : BaseView
 			timer.onStart += HandleTurnTimerStart;
 		}
 
-		ViewManager viewManager = ViewManager.instance;
-		GameplayView gameplayView = viewManager.GetView<GameplayView>();
-		gameplayView.EnableAllBuildingClicks();
+		ViewManager.instance.GetView<GameplayView>().EnableAllBuildingClicks();
 
 		base.Hide();
 	}
@@ -281,10 +276,7 @@ public class AideView : BaseView
 	private void HandleTurnTimerStop(Timer timer)
 	{
 		GameSession session = Game.instance.session;
-		SettingsManager settingsManager = SettingsManager.instance;
-		Settings settings = settingsManager.settings;
-		Settings.Turn[] turns = settings.turns;
-		if (turns[session.currentTurn].duration > -1 && !Game.instance.turnTimer.complete)
+		if (SettingsManager.instance.settings.turns[session.currentTurn].duration > -1 && !Game.instance.turnTimer.complete)
 		{
 			_canShowMessage = false;
 		}
